@@ -1,0 +1,118 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Opaque native layout: only Size matters, and it must match the native type exactly; the long
+/// field only sets alignment.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Size = 116)]
+[NativeCppClass]
+[UnsafeValueType]
+internal struct NativeBlock116
+{
+	private long nhg;
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 119)]
+[UnsafeValueType]
+[NativeCppClass]
+internal struct NativeBlock119
+{
+	private long obh;
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 122)]
+[NativeCppClass]
+[UnsafeValueType]
+internal struct NativeBlock122
+{
+	private long nhb;
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 123)]
+[UnsafeValueType]
+[NativeCppClass]
+internal struct NativeBlock123
+{
+	private long oeu;
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 27)]
+[NativeCppClass]
+[UnsafeValueType]
+internal struct NativeBlock27
+{
+	private long ngs;
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 129)]
+[NativeCppClass]
+[UnsafeValueType]
+internal struct NativeBlock129
+{
+	private long nnc;
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 135)]
+[UnsafeValueType]
+[NativeCppClass]
+internal struct NativeBlock135
+{
+	private long nxt;
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 139)]
+[UnsafeValueType]
+[NativeCppClass]
+internal struct NativeBlock139
+{
+	private long npz;
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 29)]
+[UnsafeValueType]
+[NativeCppClass]
+internal struct NativeBlock29
+{
+	private long ngt;
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 150)]
+[NativeCppClass]
+[UnsafeValueType]
+internal struct NativeBlock150
+{
+	private long ntg;
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 30)]
+[NativeCppClass]
+[UnsafeValueType]
+internal struct NativeBlock30
+{
+	private long ngl;
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 31)]
+[NativeCppClass]
+[UnsafeValueType]
+internal struct NativeBlock31
+{
+	private long ngr;
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 173)]
+[UnsafeValueType]
+[NativeCppClass]
+internal struct NativeBlock173
+{
+	private long oex;
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 32)]
+[UnsafeValueType]
+[NativeCppClass]
+internal struct NativeBlock32
+{
+	private long ngq;
+}
