@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.Contracts;
 using System.Linq;
 
-using AbccTypes;
+using static TORRELIO.Common.AbccTypes;
 
 
 namespace TORRELIO.Common

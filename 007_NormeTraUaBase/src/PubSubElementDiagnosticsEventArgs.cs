@@ -1,0 +1,11 @@
+using System;
+
+namespace NormeTra.UaBase
+{
+    /// <summary>
+    /// Base of the diagnostics data of a PubSub element.
+    /// </summary>
+    public class PubSubElementDiagnosticsEventArgs : EventArgs
+    {
+    }
+}
