@@ -200,11 +200,11 @@ namespace postit.abcc
 			var headerBuffer = new byte[Message.MessageHeaderLength];
 
 			// The header is read first because it holds the data field length. A false result
-			// means the remote side closed, and nothing is handled.
+			// means the remote side closed: nothing is handled and an IOException is thrown.
 			if (!await ReadExactlyAsync(headerBuffer))
 			{
 				// socket closed
-				return;
+				throw new System.IO.IOException("The connection was closed by the remote side.");
 			}
 
 			var dataFieldBuffer = new byte[Message.GetDataFieldSizeFromHeader(headerBuffer)];
@@ -214,7 +214,7 @@ namespace postit.abcc
 				if (!await ReadExactlyAsync(dataFieldBuffer))
 				{
 					// socket closed
-					return;
+					throw new System.IO.IOException("The connection was closed by the remote side.");
 				}
 			}
 

@@ -4,9 +4,6 @@ using postit.local;
 using postit.message;
 using postit.remote;
 using postit.abcc;
-using postit.logging;
-using postit.physical;
-using postit.processdata;
 
 namespace postit.anybus
 {

@@ -29,6 +29,10 @@ namespace postit.anybus
         /// </summary>
         public static readonly ushort INSTANCE_ID = 1;
 
+        public AnybusInstance(Anybus anybus)
+            : base(INSTANCE_ID, anybus) {
+        }
+
         public byte GetExceptionCode() {
             // Only the first byte of the returned attribute is used as the exception code.
             return this.GetEnumValueAttribute((byte) Attribute.EXCEPTION_CODE)[0];

@@ -1,11 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.Diagnostics.Contracts;
-using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using postit.abcc;
 using postit.local;
-using postit.physical;
 
 namespace postit.applicationdata
 {

@@ -195,8 +195,8 @@ namespace postit.gateway
                 // Skipping the wait when running inside this same task avoids a task waiting on
                 // itself, for example when a CommunicationError handler calls Dispose.
                 if (abccMessageReceiverTask != null) if (!Task.CurrentId.HasValue || abccMessageReceiverTask.Id != Task.CurrentId.Value) abccMessageReceiverTask.Wait();
-                if (abccSendProcessDataTask != null) if (Task.CurrentId.HasValue) if (!Task.CurrentId.HasValue || abccSendProcessDataTask.Id != Task.CurrentId.Value) abccSendProcessDataTask.Wait();
-                if (abccReceiveProcessDataTask != null) if (Task.CurrentId.HasValue) if (!Task.CurrentId.HasValue || abccReceiveProcessDataTask.Id != Task.CurrentId.Value) abccReceiveProcessDataTask.Wait();
+                if (abccSendProcessDataTask != null) if (!Task.CurrentId.HasValue || abccSendProcessDataTask.Id != Task.CurrentId.Value) abccSendProcessDataTask.Wait();
+                if (abccReceiveProcessDataTask != null) if (!Task.CurrentId.HasValue || abccReceiveProcessDataTask.Id != Task.CurrentId.Value) abccReceiveProcessDataTask.Wait();
             }
             catch (Exception) { }
 

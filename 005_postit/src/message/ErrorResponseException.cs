@@ -28,6 +28,17 @@ namespace postit.message
         #region Constructors
 
         /// <summary>
+        /// Creates the exception for an error response with the given error code and extra bytes.
+        /// </summary>
+        public ErrorResponseException(byte errorCode, [CanBeNull] IEnumerable<byte> extendedObjectSpecificErrorInfo)
+            : base(string.Format("The error response carries error code 0x{0:X2} ({1}).", errorCode,
+                postit.enums.ErrorCode.TryGetById(errorCode) != null ? (string) postit.enums.ErrorCode.TryGetById(errorCode) : "unknown"))
+        {
+            ErrorCode = errorCode;
+            this.extendedObjectSpecificErrorInfo = extendedObjectSpecificErrorInfo ?? new byte[0];
+        }
+
+        /// <summary>
         /// Reads back the fields written by GetObjectData. The stored Version value is not read
         /// here.
         /// </summary>

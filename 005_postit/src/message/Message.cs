@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using TORRELIO.Common.AbccTypes;
+using static TORRELIO.Common.AbccTypes;
 using JetBrains.Annotations;
 using postit.enums;
 
@@ -80,6 +80,11 @@ namespace postit.message
         ///     The header is <see cref="MessageHeaderLength" /> length.
         /// </summary>
         public static readonly int MessageHeaderLength = 8;
+
+        /// <summary>
+        ///     The value of <see cref="Error" /> for a message that is not an error response.
+        /// </summary>
+        public const bool NoError = false;
         
         public byte SourceId
         {

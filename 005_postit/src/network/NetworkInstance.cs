@@ -45,6 +45,11 @@ namespace postit.network
 		public static readonly byte LittleEndianDataFormat = 0;
 		public static readonly byte BigEndianDataFormat = 1;
 
+		public NetworkInstance(Network network)
+			: base(INSTANCE_ID, network)
+		{
+		}
+
 		public class Attribute
 		{
 			private readonly byte id;
