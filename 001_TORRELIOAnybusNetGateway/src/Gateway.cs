@@ -529,7 +529,17 @@ namespace TORRELIO.AnybusNetGateway
                         Tuple<IList<TypeAndCount>, EventHandler<MessageReceivedEventArgs>> tuple;
                         if ( !this.receiveMessageIdTypeCountAndHandler.TryGetValue( messageTypeId, out tuple ) )
                         {
-                            throw new InvalidDataException( string.Format( "Unknown message type ID '{0}' received.", messageTypeId ) );
+                            // A handler that takes the unknown message gets it acknowledged like
+                            // any other; without one the message is refused.
+                            UnexpectedMessageReceivedEventArgs unexpectedMessageReceivedEventArgs = new UnexpectedMessageReceivedEventArgs( messageTypeId, Enumerable.Range( 0, ( int )this.PlcToIt.MessageData.NumberOfElements ).Select( i => this.PlcToIt.MessageData[ i ] ).ToList() );
+                            this.OnUnexpectedMessageReceived( unexpectedMessageReceivedEventArgs );
+                            if ( !unexpectedMessageReceivedEventArgs.Handled )
+                            {
+                                throw new InvalidDataException( string.Format( "Unknown message type ID '{0}' received.", messageTypeId ) );
+                            }
+
+                            this.ItToPlc.StatusPlcToIt[ 0 ] = StatusFlagAcknowledge;
+                            break;
                         }
 
                         IList<TypeAndCount> parameterData = tuple.Item1;
@@ -976,7 +986,7 @@ namespace TORRELIO.AnybusNetGateway
             }
 
             this.GatewayEventLogger.LogEvent(
-                e.NewStatus == GatewayStatus.Error ? GatewayEventId.Gateway_Error : GatewayEventId.Gateway_StatusChanged,
+                e.NewStatus == GatewayStatus.Error ? GatewayEventId.Gateway_StateError : GatewayEventId.Gateway_StateChanged,
                 string.Format( "The gateway has changed state from {0} to {1}.", oldText, newText ),
                 new byte[] { ( byte )e.OldStatus, ( byte )e.NewStatus } );
         }
@@ -1062,6 +1072,10 @@ namespace TORRELIO.AnybusNetGateway
             // Remember all the variable settings.
             this.messageAcknowledgmentTimeoutMS = gatewayBuilder.MessageAcknowledgmentTimeout;
             this.dataReceiveIntervalCycles = gatewayBuilder.DataReceiveInterval;
+            this.ConnectionPort = gatewayBuilder.ConnectionPort;
+            this.MessagePort = gatewayBuilder.MessagePort;
+            this.RemoteDataPort = gatewayBuilder.RemoteDataPort;
+            this.LocalDataPort = gatewayBuilder.LocalDataPort;
 
             this.gatewayStatus = GatewayStatus.Disconnected;
 
@@ -1271,13 +1285,13 @@ namespace TORRELIO.AnybusNetGateway
                 this.abccGateway.AbccIODataInstance.SetReadProcessDataSize( ( ushort )totalSizeToIt );
                 this.abccGateway.AbccIODataInstance.SetWriteProcessDataSize( ( ushort )totalSize );
                 
+                // Connected here, before setup completes; later states come from ABCC state
+                // changes, and Operational only from the alive counter echo.
+                this.GatewayStatus = GatewayStatus.Connected;
+
                 // Marked complete only after every ADI is registered and mapped and both process
                 // data sizes are set.
                 this.abccGateway.Abcc.AnybusInstance.SetSetupComplete( true );
-
-                // Connected here; later states come from ABCC state changes, and Operational only
-                // from the alive counter echo.
-                this.GatewayStatus = GatewayStatus.Connected;
 
                 // Same fields as the text below, in the same order, each as BitConverter bytes in
                 // the machine's byte order.

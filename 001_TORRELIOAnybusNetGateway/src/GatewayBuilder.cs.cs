@@ -197,6 +197,7 @@ namespace TORRELIO.AnybusNetGateway
             MessagePort = AbccGatewayBuilder.DefaultAbccMessageChannelRemotePort;
             RemoteDataPort = AbccGatewayBuilder.DefaultAbccProcessDataChannelRemotePort;
             LocalDataPort = AbccGatewayBuilder.DefaultAbccProcessDataChannelLocalPort;
+            HeartbeatInterval = AbccGatewayBuilder.DefaultHeartbeatInterval;
             GatewayHeartbeatTimeout = AbccGatewayBuilder.DefaultGatewayHeartbeatTimeout;
             DataSendInterval = AbccGatewayBuilder.DefaultAbccSendProcessDataInterval;
             // This is a byte counted in cycles, not milliseconds like the other intervals, so its

@@ -11,9 +11,10 @@ namespace TORRELIO.AnybusNetGateway
         /// Runs the module initializer code.
         /// </summary>
         /// <remarks>
-        /// This method has to be called explicitly, and will set up an event handler
+        /// The runtime calls this method when the module is loaded. It sets up an event handler
         /// that handles assembly resolving in the current domain.
         /// </remarks>
+        [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Run()
         {
             // Every call adds the handler again, so calling Run more than once runs the resolver

@@ -87,7 +87,7 @@ namespace TORRELIO.Common
       /// <remarks>
       ///    Whether an event is enabled is taken from its attribute.
       /// </remarks>
-      public EnumDescriptionEventLogger( string logSource, string logName, ushort eventCategory, [CallerMemberName] string memberName = "",
+      public EnumDescriptionEventLogger( string logSource, string logName, ushort eventCategory = EventCategoryNone, [CallerMemberName] string memberName = "",
          [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0 )
          : base( logSource, logName, eventCategory, SupportedEvents, memberName, sourceFilePath, sourceLineNumber )
       {
