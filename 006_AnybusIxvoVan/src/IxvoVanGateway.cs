@@ -198,7 +198,7 @@ namespace Anybus.IxvoVan {
         }
 
         /// <summary>
-        /// Gets the gateway status. If no gateway has been created, `GatewayStatus.NotConnected`
+        /// Gets the gateway status. If no gateway has been created, `GatewayStatus.Disconnected`
         /// is retured.
         /// </summary>
         /// <value>
@@ -336,7 +336,7 @@ namespace Anybus.IxvoVan {
         /// </exception>
         public void StopCommunication() {
             lock (this.gatewayLock) {
-                // Cleared first so a NotConnected status raised while stopping does not schedule a
+                // Cleared first so a Disconnected status raised while stopping does not schedule a
                 // new retry.
                 this.gatewayShouldConnect = false;
 
@@ -347,6 +347,8 @@ namespace Anybus.IxvoVan {
                     if (cancellationTokenSource != null) {
                         cancellationTokenSource.Cancel();
                     }
+                    // The retry is over, so a later StartCommunication connects again.
+                    this.gatewayStartTask = null;
 
                     this.DestroyGateway();
                 } else {
@@ -394,7 +396,7 @@ namespace Anybus.IxvoVan {
 
             // Losing the connection always discards the gateway. A new retry task starts only
             // while communication is still wanted, so after StopCommunication nothing reconnects.
-            if (e.NewStatus == GatewayStatus.NotConnected) {
+            if (e.NewStatus == GatewayStatus.Disconnected) {
                 lock (this.gatewayLock) {
                     this.DestroyGateway();
                     if (this.gatewayShouldConnect) {
@@ -433,7 +435,7 @@ namespace Anybus.IxvoVan {
                     this.gateway.CommunicationException -= this.gateway_CommunicationException;
                     this.gateway.GatewayStatusChanged -= this.gateway_GatewayStatusChanged;
 
-                    this.GatewayStatus = GatewayStatus.NotConnected;
+                    this.GatewayStatus = GatewayStatus.Disconnected;
 
                     // The message channel is detached so it no longer refers to a channel of a
                     // disposed gateway.

@@ -419,9 +419,10 @@ namespace postit.abcc
 				throw new InvalidOperationException("Cannot send process data until the network endianness is known.");
 			}
 
-			// One leading byte carries the sequence number, followed by the mapped bytes. Example:
-			// entries of 4 and 2 bytes give a 7-byte datagram.
-			int outputSize = 1 + outputList.Sum(entry => entry.Length);
+			// One leading byte carries the sequence number, followed by the mapped area up to the
+			// farthest mapped end. Example: entries of 4 and 2 bytes at offsets 0 and 4 give a
+			// 7-byte datagram.
+			int outputSize = 1 + (outputList.Any() ? outputList.Max(entry => entry.Offset + entry.Length) : 0);
 			if (outputSize > 0)
 			{
 				byte[] request = new byte[outputSize];

@@ -68,9 +68,17 @@ namespace postit.gateway
             EventHandler<ExceptionEventArgs> temp = CommunicationError;
             if (temp != null)
             {
-                temp(this, e);
+                raisingCommunicationError = true;
+                try { temp(this, e); }
+                finally { raisingCommunicationError = false; }
             }
         }
+
+        /// <summary>
+        /// Set while CommunicationError handlers run on one of the loops of this thread.
+        /// </summary>
+        [ThreadStatic]
+        private static bool raisingCommunicationError;
 
         /// <summary>
         /// Enables setting of all configurable parameters. 
@@ -190,10 +198,12 @@ namespace postit.gateway
             if (Abcc != null) Abcc.Dispose();
             if (CommandChannel != null) CommandChannel.Dispose();
 
-            try
+            // A CommunicationError handler that disposes the gateway runs on one of the loops, so
+            // it must not wait for them; cancelled, they end by themselves.
+            if (!raisingCommunicationError) try
             {
                 // Skipping the wait when running inside this same task avoids a task waiting on
-                // itself, for example when a CommunicationError handler calls Dispose.
+                // itself.
                 if (abccMessageReceiverTask != null) if (!Task.CurrentId.HasValue || abccMessageReceiverTask.Id != Task.CurrentId.Value) abccMessageReceiverTask.Wait();
                 if (abccSendProcessDataTask != null) if (!Task.CurrentId.HasValue || abccSendProcessDataTask.Id != Task.CurrentId.Value) abccSendProcessDataTask.Wait();
                 if (abccReceiveProcessDataTask != null) if (!Task.CurrentId.HasValue || abccReceiveProcessDataTask.Id != Task.CurrentId.Value) abccReceiveProcessDataTask.Wait();
