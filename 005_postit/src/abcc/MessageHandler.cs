@@ -164,7 +164,7 @@ namespace postit.abcc
                     // The remaining time is recalculated on every pass, so repeated wake-ups never
                     // extend the total wait. With a 1000 ms timeout and 300 ms already gone, the
                     // next wait is at most 700 ms.
-                    localTimoutInMS = (int) (timeoutTime - DateTime.Now).TotalMilliseconds;
+                    localTimoutInMS = Math.Max(0, (int) (timeoutTime - DateTime.Now).TotalMilliseconds);
                 }
 
 			    // All callers share one event, and Set wakes every waiter. Each waiter then looks
@@ -179,6 +179,10 @@ namespace postit.abcc
 						if (response != null)
 						{
 							responseList.Remove(response);
+							// The event stays set only while replies wait in the list, so waiters
+							// block instead of spinning. Reset under the lock loses no Set, since
+							// the receiver adds a reply before it sets the event.
+							if (responseList.Count == 0) responseEvent.Reset();
 							return response;
 						}
 					}

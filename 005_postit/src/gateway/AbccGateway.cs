@@ -289,6 +289,14 @@ namespace postit.gateway
 
             while (!cancel.IsCancellationRequested)
             {
+                // Process data is received only once the module has left SETUP; until then the
+                // loop waits instead of spinning.
+                if (!SendAndReceiveProcessData)
+                {
+                    try { await Task.Delay(abccUpdateIntervalMS, cancel); }
+                    catch (Exception) { }
+                    continue;
+                }
                 try { await Abcc.ReceiveProcessDataAsync(); }
                 catch (Exception eventArgs)
                 {
