@@ -1357,6 +1357,7 @@ namespace TORRELIO.AnybusNetGateway
                 this.abccGateway.Dispose();
 
                 // Unwire events.
+                this.aliveAcknowledgeTimer.OperationTimedOut -= this.plcToItAlive_AliveAcknowledgeTimeout;
                 this.abccGateway.Abcc.StateChanged -= this.abccGateway_Abcc_StateChanged;
                 this.abccGateway.CommunicationError -= this.abccGateway_CommunicationError;
 
@@ -1485,6 +1486,9 @@ namespace TORRELIO.AnybusNetGateway
                 if ( this.GatewayStatus == GatewayStatus.PreOperational )
                 {
                     this.GatewayStatus = GatewayStatus.Operational;
+                    // Removed first: leaving Operational through a state change, not a timeout,
+                    // leaves it attached.
+                    this.aliveAcknowledgeTimer.OperationTimedOut -= this.plcToItAlive_AliveAcknowledgeTimeout;
                     this.aliveAcknowledgeTimer.OperationTimedOut += this.plcToItAlive_AliveAcknowledgeTimeout;
                 }
 

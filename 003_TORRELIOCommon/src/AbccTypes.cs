@@ -295,6 +295,10 @@ namespace TORRELIO.Common
             else if (abccValue.GetType() == typeof(Single))
             {
                 bytes = BitConverter.GetBytes((Single)abccValue);
+                if (BitConverter.IsLittleEndian != toLittleEndian)
+                {
+                    bytes = bytes.Reverse();
+                }
             }
             else if (abccValue is IEnumerable<Single>)
             {
@@ -302,7 +306,8 @@ namespace TORRELIO.Common
 
                 foreach (var item in (abccValue as IEnumerable<Single>))
                 {
-                    bytes = bytes.Concat(BitConverter.GetBytes(item));
+                    bytes = bytes.Concat(BitConverter.IsLittleEndian != toLittleEndian
+                        ? BitConverter.GetBytes(item).Reverse() : BitConverter.GetBytes(item));
                 }
             }
             else
@@ -382,7 +387,7 @@ namespace TORRELIO.Common
             }
             else if (type == typeof(Single))
             {
-                result = BitConverter.ToSingle(value.ToArray(), 0);
+                result = BitConverter.ToSingle(runInParallel.Value, 0);
             }
             else
             {

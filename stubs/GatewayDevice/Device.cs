@@ -92,7 +92,7 @@ namespace GatewayDevice
                 .Attribute(AnybusInstance.Attribute.SETUP_COMPLETE, DataType.BOOL, () => setupComplete ? 1u : 0u, SetSetupComplete));
             messageObjects.Register(new DeviceObject(Network.OBJECT_ID, "Network")
                 .Attribute(NetworkInstance.Attribute.NETWORK_TYPE, DataType.UINT16, () => (uint) NetworkType.EtherNetIP, null)
-                .Attribute(NetworkInstance.Attribute.DATA_FORMAT, DataType.ENUM, () => NetworkInstance.LittleEndianDataFormat, null)
+                .Attribute(NetworkInstance.Attribute.DATA_FORMAT, DataType.ENUM, () => BigEndian ? NetworkInstance.BigEndianDataFormat : NetworkInstance.LittleEndianDataFormat, null)
                 .Command((byte) NetworkInstance.CommandCode.MAP_ADI_WRITE_AREA_COMMAND, command => HandleMap(command, true))
                 .Command((byte) NetworkInstance.CommandCode.MAP_ADI_READ_AREA_COMMAND, command => HandleMap(command, false)));
         }
@@ -105,6 +105,10 @@ namespace GatewayDevice
 
         /// <summary>Acknowledge the host's messages (default true); off makes PostMessage time out.</summary>
         public bool Acknowledge { get; set; }
+
+        /// <summary>Report the big endian data format (1) instead of little endian (0), and use it for
+        /// the message type ids; set before the host starts.</summary>
+        public bool BigEndian { get { return plc.BigEndian; } set { plc.BigEndian = value; } }
 
         public byte ModuleState { get { lock (sync) return moduleState; } }
         public bool CommandLinkConnected { get { lock (sync) return commandLink != null; } }

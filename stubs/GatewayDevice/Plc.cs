@@ -3,6 +3,7 @@
 // part of the message channel handshakes. Not thread-safe: Device calls it under its lock.
 using System;
 using System.Collections.Generic;
+using TORRELIO.Common;
 using System.Linq;
 using postit.enums;
 
@@ -74,6 +75,9 @@ namespace GatewayDevice
         private readonly List<Channel> channels = new List<Channel>();
         private Adi alive;
         private Adi aliveEcho;
+
+        /// <summary>The byte order of the message type ids: the fieldbus data format.</summary>
+        public bool BigEndian;
 
         public byte[] WriteArea = new byte[0];
         public byte[] ReadArea = new byte[0];
@@ -150,7 +154,7 @@ namespace GatewayDevice
                 if (request == Request && ReadArea[answer] == NoAction && acknowledge)
                 {
                     Run run = channel.Write;
-                    ushort? typeId = run.TypeId != null ? BitConverter.ToUInt16(WriteArea, run.TypeId.Offset) : (ushort?) null;
+                    ushort? typeId = run.TypeId != null ? Converter.ToUInt16(new ReadOnlyListSegment<byte>(WriteArea, run.TypeId.Offset, 2), BigEndian) : (ushort?) null;
                     byte[] data = run.Data != null ? WriteArea.Skip(run.Data.Offset).Take(run.Data.Size).ToArray() : new byte[0];
                     recorded.Add(new MessageRecordedEventArgs(i, typeId, data));
                     ReadArea[answer] = Acknowledge;
@@ -191,8 +195,7 @@ namespace GatewayDevice
             }
             if (run.TypeId != null)
             {
-                ReadArea[run.TypeId.Offset] = (byte) typeId;
-                ReadArea[run.TypeId.Offset + 1] = (byte) (typeId >> 8);
+                Converter.GetBytes(new ListSegment<byte>(ReadArea, run.TypeId.Offset, 2), typeId, BigEndian);
             }
             if (run.Data != null)
             {

@@ -240,7 +240,10 @@ namespace postit.abcc
 					//send response
 					lock (streamWriteLock)
 					{
-						abccMessageStream.Write(block, 0, block.Length);
+						// A link closed meanwhile drops the reply; the receive loop reports the
+						// closed link, and an exception here would end the process.
+						try { abccMessageStream.Write(block, 0, block.Length); }
+						catch (Exception ex) when (ex is ObjectDisposedException || ex is System.IO.IOException) { }
 					}
 				});
 			}

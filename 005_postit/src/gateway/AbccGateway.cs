@@ -189,12 +189,14 @@ namespace postit.gateway
         }
         private void DisposeManaged()
         {
+            // Cancelling before the module is stopped and Abcc and CommandChannel are disposed
+            // lets the loops treat the resulting failures as shutdown and not raise
+            // CommunicationError.
+            if (gatewayDisposingTaskCanceller != null) gatewayDisposingTaskCanceller.Cancel();
+
             // Errors are swallowed so an unreachable module does not stop the rest of the cleanup.
             if (BridgeObject != null) { try { BridgeObject.Stop(); } catch (Exception) { } }
 
-            // Cancelling before Abcc and CommandChannel are disposed lets the loops treat the
-            // resulting failures as shutdown and not raise CommunicationError.
-            if (gatewayDisposingTaskCanceller != null) gatewayDisposingTaskCanceller.Cancel();
             if (Abcc != null) Abcc.Dispose();
             if (CommandChannel != null) CommandChannel.Dispose();
 
@@ -215,7 +217,7 @@ namespace postit.gateway
         }
 
         //Methods
-        private async void Heartbeat(object cancellationToken)
+        private void Heartbeat(object cancellationToken)
         {
             CancellationToken cancel = (CancellationToken)cancellationToken;
             TimedOperation heartbeatAcknowledgeTimer = new TimedOperation(0);
@@ -238,9 +240,9 @@ namespace postit.gateway
                     if (!cancel.IsCancellationRequested) OnCommunicationError(new ExceptionEventArgs(eventArgs));
                     break;
                 }
-                // Cancellation makes the delay throw. The exception is swallowed and the loop
-                // exits at its condition check.
-                try { await Task.Delay(heartbeatIntervalMS, cancel); }
+                // The wait stays on this long-running thread, so heartbeats never wait for a pool
+                // thread. Cancellation ends the wait and the loop exits at its condition check.
+                try { cancel.WaitHandle.WaitOne(heartbeatIntervalMS); }
                 catch (Exception) { }
             }
         }
