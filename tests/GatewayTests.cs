@@ -187,7 +187,7 @@ namespace Tests
                 received = Take(rig.Received);
                 Assert.Equal(ReceiveB, received.MessageTypeId);
                 Assert.Equal(new object[] { (byte) 7 }, received.Values);
-                Assert.Equal(0, rig.HandledForA.Count);
+                Assert.Empty(rig.HandledForA);
             }
         }
 
@@ -248,7 +248,7 @@ namespace Tests
                 var watch = Stopwatch.StartNew();
                 Assert.Throws<FieldbusTimeoutException>(() => rig.Channel.PostMessage(SendB, (byte) 1));
                 Assert.True(watch.ElapsedMilliseconds >= 900, watch.ElapsedMilliseconds + " ms");
-                Assert.Equal(0, rig.Recorded.Count);
+                Assert.Empty(rig.Recorded);
             }
         }
 
@@ -415,7 +415,7 @@ namespace Tests
                 Assert.Throws<InvalidOperationException>(() => rig.Channel.PostMessage(SendA, (ushort) 1, "ABCDE"));
                 Assert.Throws<ArgumentException>(() => rig.Channel.PostMessage(0x0999, (ushort) 1, "A"));
                 Assert.Throws<ArgumentException>(() => rig.Channel.PostMessage(SendA, (ushort) 1));
-                Assert.Equal(0, rig.Recorded.Count);
+                Assert.Empty(rig.Recorded);
 
                 // The channel is free again afterwards.
                 rig.Channel.PostMessage(SendA, (ushort) 1, "ABCD");
