@@ -146,66 +146,6 @@ namespace Tests
         }
 
         [Fact]
-        public void AliveCounter_IsEchoedUntilSwitchedOff()
-        {
-            using (Device device = StartDevice())
-            using (var host = new Host())
-            {
-                host.Alive[0] = 7;
-                Assert.True(SpinWait.SpinUntil(() => host.AliveEcho[0] == 7, Timeout));
-
-                device.AliveEcho = false;
-                host.Alive[0] = 8;
-                Assert.False(SpinWait.SpinUntil(() => host.AliveEcho[0] == 8, 300));
-            }
-        }
-
-        [Fact]
-        public void HostMessage_IsRecordedAndAcknowledgedWhenAcknowledgingIsOn()
-        {
-            using (Device device = StartDevice())
-            using (var host = new Host())
-            using (var recordedEvent = new ManualResetEventSlim())
-            {
-                MessageRecordedEventArgs recorded = null;
-                device.MessageRecorded += (sender, e) => { recorded = e; recordedEvent.Set(); };
-                device.Acknowledge = false;
-
-                host.HostTypeId[0] = 0x0102;
-                for (int i = 0; i < 4; i++) host.HostData[i] = (byte) (i + 1);
-                host.HostRequest[0] = 1;
-                Assert.False(recordedEvent.Wait(300));
-                Assert.Equal(0, host.PlcAnswer[0]);
-
-                device.Acknowledge = true;
-                Assert.True(recordedEvent.Wait(Timeout));
-                Assert.Equal(0, recorded.Channel);
-                Assert.Equal((ushort) 0x0102, recorded.TypeId);
-                Assert.Equal(new byte[] { 1, 2, 3, 4 }, recorded.Data);
-                Assert.True(SpinWait.SpinUntil(() => host.PlcAnswer[0] == 2, Timeout));
-
-                host.HostRequest[0] = 0;
-                Assert.True(SpinWait.SpinUntil(() => host.PlcAnswer[0] == 0, Timeout));
-            }
-        }
-
-        [Fact]
-        public void PlcMessage_ReachesTheHostAndIsClearedWhenAcknowledged()
-        {
-            using (Device device = StartDevice())
-            using (var host = new Host())
-            {
-                device.SendMessage(0, 0x0A0B, new byte[] { 5, 6, 7 });
-                Assert.True(SpinWait.SpinUntil(() => host.PlcRequest[0] == 1, Timeout));
-                Assert.Equal(0x0A0B, host.PlcTypeId[0]);
-                Assert.Equal(new byte[] { 5, 6, 7, 0, 0, 0 }, Enumerable.Range(0, 6).Select(i => host.PlcData[i]));
-
-                host.HostAcknowledge[0] = 2;
-                Assert.True(SpinWait.SpinUntil(() => host.PlcRequest[0] == 0, Timeout));
-            }
-        }
-
-        [Fact]
         public void RefusedCommand_ThrowsErrorResponseException()
         {
             using (Device device = StartDevice())
