@@ -161,6 +161,13 @@ namespace Tests
                 Assert.Equal(0, recorded.Channel);
                 Assert.Equal(SendA, recorded.TypeId);
                 Assert.Equal(new byte[] { 0x34, 0x12, 0x41, 0x42, 0, 0 }, recorded.Data);
+
+                // Zero waits for the acknowledgement without limit.
+                rig.Gateway.MessageAcknowledgmentTimeout = 0;
+                rig.Channel.PostMessage(SendB, (byte) 7);
+                recorded = Take(rig.Recorded);
+                Assert.Equal(SendB, recorded.TypeId);
+                Assert.Equal(7, recorded.Data[0]);
             }
         }
 
@@ -225,11 +232,22 @@ namespace Tests
         {
             using (var rig = new Rig())
             {
+                int timeouts = 0;
+                ((Gateway) rig.Gateway).AliveAcknowledgeTimeout += (sender, e) => Interlocked.Increment(ref timeouts);
+                // Leaving Operational through a module state change and coming back.
+                rig.Device.SetModuleState((byte) State.WAIT_PROCESS);
+                rig.WaitFor(GatewayStatus.Connected);
+                rig.Device.SetModuleState((byte) State.PROCESS_ACTIVE);
+                rig.WaitFor(GatewayStatus.Operational);
+                int changes = rig.ChangesSince(0).Length;
+
                 var watch = Stopwatch.StartNew();
                 rig.Device.AliveEcho = false;
                 rig.WaitFor(GatewayStatus.PreOperational);
                 Assert.True(watch.ElapsedMilliseconds >= 300, watch.ElapsedMilliseconds + " ms");
-                Assert.Equal(Change(GatewayStatus.Operational, GatewayStatus.PreOperational), rig.ChangesSince(StartChanges).Single());
+                Assert.Equal(Change(GatewayStatus.Operational, GatewayStatus.PreOperational), rig.ChangesSince(changes).Single());
+                Thread.Sleep(200);
+                Assert.Equal(1, Volatile.Read(ref timeouts));
 
                 rig.Device.AliveEcho = true;
                 rig.WaitFor(GatewayStatus.Operational);
@@ -323,8 +341,10 @@ namespace Tests
         [Fact]
         public void EventLog_HoldsTheConfigurationAndTheStatusChanges()
         {
-            using (new Rig())
+            using (var rig = new Rig())
             {
+                rig.Device.SetModuleState((byte) State.ERROR);
+                rig.WaitFor(GatewayStatus.Error);
             }
 
             // Fields: time, log, source, type, id, category, message.
@@ -344,8 +364,11 @@ namespace Tests
                 "The gateway has changed state from Disconnected to Connected.",
                 "The gateway has changed state from Connected to PreOperational.",
                 "The gateway has changed state from PreOperational to Operational.",
-                "The gateway has changed state from Operational to Disconnected.",
+                "The gateway has changed state from Error to Disconnected.",
             }, changes);
+            string[] error = entries.Single(fields => fields[4] == ((int) GatewayEventId.Gateway_StateError).ToString());
+            Assert.Equal("Error", error[3]);
+            Assert.StartsWith("The gateway has changed state from Operational to Error.", error[6]);
         }
 
         [Fact]

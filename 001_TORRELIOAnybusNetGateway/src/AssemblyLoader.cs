@@ -28,25 +28,27 @@ namespace TORRELIO.AnybusNetGateway
             // Only the simple name is used, so version, culture and public key token are ignored
             // when matching.
             var assemblyName = new AssemblyName(args.Name).Name;
-            if (loadedAssemblies.ContainsKey(assemblyName))
+            // Locked, so two threads resolving the same name load it only once.
+            lock (loadedAssemblies)
             {
-                return loadedAssemblies[assemblyName];
-            }
-            // The resource must be named exactly after the simple assembly name plus ".dll".
-            using (Stream sourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(assemblyName + ".dll"))
-            {
-                if (sourceStream == null)
+                if (loadedAssemblies.ContainsKey(assemblyName))
                 {
-                    // Returning null lets the runtime keep looking elsewhere or fail the load as
-                    // usual.
-                    return null;
+                    return loadedAssemblies[assemblyName];
                 }
-                // Cast to int, so a resource must stay under 2 GB.
-                Assembly assembly = Assembly.Load(new BinaryReader(sourceStream).ReadBytes((int)(sourceStream.Length)));
-                // The dictionary has no lock, so two threads resolving at the same time may each
-                // load the same assembly.
-                loadedAssemblies[assemblyName] = assembly;
-                return assembly;
+                // The resource must be named exactly after the simple assembly name plus ".dll".
+                using (Stream sourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(assemblyName + ".dll"))
+                {
+                    if (sourceStream == null)
+                    {
+                        // Returning null lets the runtime keep looking elsewhere or fail the load as
+                        // usual.
+                        return null;
+                    }
+                    // Cast to int, so a resource must stay under 2 GB.
+                    Assembly assembly = Assembly.Load(new BinaryReader(sourceStream).ReadBytes((int)(sourceStream.Length)));
+                    loadedAssemblies[assemblyName] = assembly;
+                    return assembly;
+                }
             }
         }
     }

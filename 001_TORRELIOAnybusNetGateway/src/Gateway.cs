@@ -616,11 +616,12 @@ namespace TORRELIO.AnybusNetGateway
 
                 // The event starts signalled, so WaitOne(0) claims it without blocking. A second
                 // caller during a post finds it unsignalled and gets the exception below instead
-                // of queueing. The same event later serves as the acknowledgment signal, so this
-                // claim and the wait further down consume two separate signals.
+                // of queueing. The acknowledgment has its own event, so an early acknowledgment
+                // cannot release this claim to a second caller.
                 if ( this.singleMessagePostLock.WaitOne( 0 ) )
                 {
                     ManualResetEvent noActionLock = new ManualResetEvent( false );
+                    ManualResetEvent acknowledgeLock = new ManualResetEvent( false );
 
                     EventHandler<ApplicationDataChangedEventArgs<byte>> waitForNoAction =
                         ( object sender, ApplicationDataChangedEventArgs<byte> e ) =>
@@ -635,15 +636,15 @@ namespace TORRELIO.AnybusNetGateway
                         };
                     
                     // Fires on the same ValueChanged that PlcToIt_StatusItToPlc_ValueChanged
-                    // handles. That handler clears our request flag, while this one sets the post
-                    // lock so the acknowledgment wait below returns. It is attached before the
+                    // handles. That handler clears our request flag, while this one sets the
+                    // acknowledgment event so the wait below returns. It is attached before the
                     // request flag is raised, so an early acknowledgment cannot be missed.
                     EventHandler<ApplicationDataChangedEventArgs<byte>> waitForAcknowledge =
                         ( object sender, ApplicationDataChangedEventArgs<byte> e ) =>
                         {
                             if ( e.Value == StatusFlagAcknowledge )
                             {
-                                this.singleMessagePostLock.Set();
+                                acknowledgeLock.Set();
                             }
                         };
                     
@@ -676,11 +677,11 @@ namespace TORRELIO.AnybusNetGateway
                         try
                         {
                             // Read once so the wait and the exception text use the same value even
-                            // if the timeout is changed meanwhile.
+                            // if the timeout is changed meanwhile. Zero waits without limit.
                             int messageAcknowledgmentTimeoutMS = this.MessageAcknowledgmentTimeoutMS;
                             // A timeout throws before the type ID or data are written, so the PLC
                             // never sees a partly written message.
-                            if ( !noActionLock.WaitOne( messageAcknowledgmentTimeoutMS ) )
+                            if ( !noActionLock.WaitOne( messageAcknowledgmentTimeoutMS == 0 ? Timeout.Infinite : messageAcknowledgmentTimeoutMS ) )
                             {
                                 throw new FieldbusTimeoutException( Common.ExtensionMethods.Format( "The PLC and .NET did not both set the 'No Action' signal for messages to the PLC in {0} milliseconds.", messageAcknowledgmentTimeoutMS ) );
                             }
@@ -732,10 +733,9 @@ namespace TORRELIO.AnybusNetGateway
                         // Await PLC response.
                         // Because we locked both the sending of messages and the singleMessagePostLock no race conditions can occur with the handling of message acknowledge status.
                         int acknowledgmentTimeoutMS = this.MessageAcknowledgmentTimeoutMS;
-                        // Returns true once waitForAcknowledge sets the event. The event was
-                        // claimed at the top, and in this file it is set only by
-                        // waitForAcknowledge and by this method's finally block.
-                        if ( !this.singleMessagePostLock.WaitOne( acknowledgmentTimeoutMS ) )
+                        // Returns true once waitForAcknowledge sets the event, which nothing else
+                        // sets. Zero waits without limit.
+                        if ( !acknowledgeLock.WaitOne( acknowledgmentTimeoutMS == 0 ? Timeout.Infinite : acknowledgmentTimeoutMS ) )
                         {
                             this.containingGateway.GatewayEventLogger.LogEvent(
                                 GatewayEventId.AbccIOData_ItToPlc_MessageTimeout,
@@ -754,8 +754,7 @@ namespace TORRELIO.AnybusNetGateway
                         // Those exits are a NoAction timeout or an unknown type ID.
                         this.PlcToIt.StatusItToPlc.ValueChanged -= waitForAcknowledge;
 
-                        // Release the lock; double-release doesn't matter, we are in one thread all the time and we use an AutoResetEvent which is much like a 2-semaphore.
-                        // release-release-acq-acq does still work because only one signal is stored.
+                        // Release the lock claimed at the top.
                         this.singleMessagePostLock.Set();
                     }
                 }
@@ -774,7 +773,7 @@ namespace TORRELIO.AnybusNetGateway
             public void Flush()
             {
                 // Only our request flag is cleared. A PostMessage waiting for acknowledgment keeps
-                // waiting until its timeout, since the post lock is not set here.
+                // waiting until its timeout, since its acknowledgment event is not set here.
                 this.ItToPlc.StatusItToPlc[ 0 ] = StatusFlagNoAction;
             }
         }
@@ -887,7 +886,8 @@ namespace TORRELIO.AnybusNetGateway
             set
             {
                 // Zero is accepted and negative values fail the contract. A post already waiting
-                // keeps the value it read; the next one sees the new value.
+                // keeps the value it read; the next one sees the new value. Zero waits without
+                // limit.
                 Contract.Requires<ArgumentException>( value >= 0, "The acknowledge timeout may not be negative." );
                 this.messageAcknowledgmentTimeoutMS = value;
 

@@ -22,7 +22,7 @@ namespace TORRELIO.AnybusNetGateway
 
         [EventLogDescription(
             Description = "The gateway is in the Error state.",
-            EntryType = EventLogEntryType.Information,
+            EntryType = EventLogEntryType.Error,
             Enabled = true)]
         Gateway_StateError = 102,
 
