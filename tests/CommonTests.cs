@@ -99,6 +99,9 @@ namespace Tests
             Assert.Equal(0x01020304, AbccTypes.ConvertFromBytes(new byte[] { 1, 2, 3, 4 }, typeof(int), false));
 
             Assert.Equal(new byte[] { 1, 2, 3, 4 }, AbccTypes.ConvertToBytes(new ushort[] { 0x0102, 0x0304 }, false));
+            Assert.Equal(new byte[] { 0x3F, 0xC0, 0, 0 }, AbccTypes.ConvertToBytes(1.5f, false));
+            Assert.Equal(1.5f, AbccTypes.ConvertFromBytes(new byte[] { 0x3F, 0xC0, 0, 0 }, typeof(float), false));
+            Assert.Equal(new byte[] { 0x3F, 0xC0, 0, 0, 0x40, 0x20, 0, 0 }, AbccTypes.ConvertToBytes(new[] { 1.5f, 2.5f }, false));
             Assert.Equal(new byte[] { 2, 1, 4, 3 }, AbccTypes.ConvertToBytes(new List<short> { 0x0102, 0x0304 }, true));
             Assert.Equal(new byte[] { 1, 0, 1 }, AbccTypes.ConvertToBytes(new[] { true, false, true }, true));
             Assert.Equal(new byte[] { 0x41, 0xDF }, AbccTypes.ConvertToBytes(new[] { 'A', 'ß' }, true));
@@ -303,6 +306,8 @@ namespace Tests
                     client.Connect(endPoint);
                     using (var server = listener.AcceptSocket())
                     {
+                        // Nothing queued: answers without waiting for data.
+                        Assert.True(client.Client.IsConnected());
                         server.Send(new byte[] { 42 });
                         Assert.True(client.Client.IsConnected());
                     }

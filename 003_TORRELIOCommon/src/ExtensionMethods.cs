@@ -78,10 +78,10 @@ namespace TORRELIO.Common
 
          byte[] dummyBuff = new byte[1];
 
-         // This is a blocking peek with no timeout. It waits until a byte arrives when none is
-         // queued. A return of 0 means the peer closed the connection, and a peeked byte stays in
-         // the buffer for the next read.
-         return socket.Receive( dummyBuff, SocketFlags.Peek ) != 0;
+         // Nothing to read means a live connection. Otherwise the peek returns at once: 0 means
+         // the peer closed the connection, and a peeked byte stays in the buffer for the next
+         // read.
+         return !socket.Poll( 0, SelectMode.SelectRead ) || socket.Receive( dummyBuff, SocketFlags.Peek ) != 0;
       }
    }
 }
