@@ -66,12 +66,12 @@ public unsafe void StaticStorageOnChanged(object sender, EventArgs eventArgs)
     GC.KeepAlive(this);
 }
 
-private static unsafe RawEasyAEClientStaticData GetStaticData(CAEInnerEngine* pInnerEngine)
+private static unsafe Internal.RawEasyAEClientStaticData GetStaticData(CAEInnerEngine* pInnerEngine)
 {
     // Assumes the engine layout keeps the root slot at this exact offset; a layout change breaks
     // the cast below.
     var pRoot = (GCRootSlot*)((nint)pInnerEngine + StaticDataRootOffset);
-    return (RawEasyAEClientStaticData)NativeModule.GetRootTarget(pRoot);
+    return (Internal.RawEasyAEClientStaticData)NativeModule.GetRootTarget(pRoot);
 }
 } // class AEInnerEnginePropertyUpdater
 } // namespace

@@ -64,12 +64,12 @@ public unsafe void StaticStorageOnChanged(object sender, EventArgs eventArgs)
     GC.KeepAlive(this);
 }
 
-private static unsafe RawEasyDAClientStaticData GetStaticData(CDAInnerEngine* pInnerEngine)
+private static unsafe Internal.RawEasyDAClientStaticData GetStaticData(CDAInnerEngine* pInnerEngine)
 {
     // Reads the root slot at a fixed offset inside the native engine; the offset must match the
     // engine layout.
     var pRoot = (GCRootSlot*)((nint)pInnerEngine + StaticDataRootOffset);
-    return (RawEasyDAClientStaticData)NativeModule.GetRootTarget(pRoot);
+    return (Internal.RawEasyDAClientStaticData)NativeModule.GetRootTarget(pRoot);
 }
 } // class DAInnerEnginePropertyUpdater
 } // namespace
