@@ -333,6 +333,55 @@ namespace Tests
             Assert.Equal(50, reported);
             operation.Reset();
             Assert.False(operation.TimedOut);
+
+            // Restarted from its own timeout handler, the new run times out too.
+            int count = 0;
+            using var timedOutAgain = new ManualResetEventSlim();
+            operation.OperationTimedOut += (sender, e) => { if (Interlocked.Increment(ref count) == 1) operation.Restart(); else timedOutAgain.Set(); };
+            operation.Start();
+            Assert.True(timedOutAgain.Wait(Timeout));
+        }
+
+        [Fact]
+        public void CommandChannel_DropsAReplyThatComesAfterItsCommandTimedOut()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var device = Task.Run(() =>
+                {
+                    // Answers each command with its own data; the first answer comes late.
+                    using var client = listener.AcceptTcpClient();
+                    var stream = client.GetStream();
+                    for (int i = 0; ; i++)
+                    {
+                        var header = new byte[Message.MessageHeaderLength];
+                        if (stream.ReadAtLeast(header, header.Length, false) < header.Length) return;
+                        var data = new byte[header[5]];
+                        stream.ReadExactly(data);
+                        if (i == 0) Thread.Sleep(400);
+                        header[4] &= 0xBF;
+                        stream.Write(header.Concat(data).ToArray());
+                    }
+                });
+                using (var channel = new TORRELIO.AnybusNetGateway.Foundation.CommandChannel(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port, 200))
+                {
+                    Assert.Throws<TimeoutException>(() => channel.SendCommandReceiveResponse(Command(1, 1, 1, 0, 0, 0xEE)));
+                    Thread.Sleep(400);
+                    // 256 commands later the source id is the timed-out command's again.
+                    for (int i = 1; i <= 256; i++)
+                    {
+                        var response = channel.SendCommandReceiveResponse(Command(1, 1, 1, 0, 0, (byte)i));
+                        Assert.Equal(new[] { (byte)i }, response.Data);
+                    }
+                }
+                device.Wait(Timeout);
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         [Fact]

@@ -20,6 +20,7 @@ namespace postit.abcc
 		private int nextSourceId;
 		private readonly ManualResetEvent responseEvent;
 		private readonly List<Message> responseList;
+		private readonly HashSet<byte> awaitedSourceIds;
 		private readonly TcpClient tcpClient;
 		private readonly NetworkStream abccMessageStream;
 		private readonly object streamWriteLock;
@@ -66,6 +67,7 @@ namespace postit.abcc
 
 			responseEvent = new ManualResetEvent(false);
 			responseList = new List<Message>();
+			awaitedSourceIds = new HashSet<byte>();
 			streamWriteLock = new object();
 
 			//command/response
@@ -74,8 +76,10 @@ namespace postit.abcc
 			//setup message channel                    
 			tcpClient = new TcpClient();
 
-			// Connecting blocks, and Build throws if the connection cannot be made.
-			tcpClient.Connect(messageHandlerBuilder.GetRemoteAddress(), messageHandlerBuilder.GetRemotePort());
+			// Connecting blocks, and Build throws if the connection cannot be made, after
+			// releasing what was created.
+			try { tcpClient.Connect(messageHandlerBuilder.GetRemoteAddress(), messageHandlerBuilder.GetRemotePort()); }
+			catch { tcpClient.Close(); responseEvent.Dispose(); throw; }
 
 			abccMessageStream = tcpClient.GetStream();
 
@@ -143,6 +147,9 @@ namespace postit.abcc
 			if (CommandAboutToBeSent != null)
 				CommandAboutToBeSent(this, new MessageEventArgs(command));
 
+			// Replies are kept only for the ids that callers wait for; see ReceiveMessageAsync.
+			lock (responseList) awaitedSourceIds.Add(command.SourceId);
+
 			var block = command.Render();
 
 			//send command
@@ -179,6 +186,7 @@ namespace postit.abcc
 						if (response != null)
 						{
 							responseList.Remove(response);
+							awaitedSourceIds.Remove(command.SourceId);
 							// The event stays set only while replies wait in the list, so waiters
 							// block instead of spinning. Reset under the lock loses no Set, since
 							// the receiver adds a reply before it sets the event.
@@ -187,6 +195,14 @@ namespace postit.abcc
 						}
 					}
 				}
+			}
+
+			lock (responseList)
+			{
+				// A reply that came in after the last wait is dropped with the id.
+				awaitedSourceIds.Remove(command.SourceId);
+				responseList.RemoveAll(cand => cand.SourceId == command.SourceId);
+				if (responseList.Count == 0) responseEvent.Reset();
 			}
 
 			throw new TimeoutException(TORRELIO.Common.ExtensionMethods.Format(
@@ -253,6 +269,9 @@ namespace postit.abcc
 
 				lock (responseList)
 				{
+					// A reply whose caller gave up is dropped, so it can't be taken for the reply
+					// to a later command that gets the same source id once the id wraps.
+					if (!awaitedSourceIds.Contains(message.SourceId)) return;
 					// The response is added before the event is set, so a woken caller can find
 					// it.
 					responseList.Add(message);

@@ -102,15 +102,18 @@ namespace postit.applicationdata
                     // This is a one-shot timer, since the period is Infinite. The callback runs on
                     // a thread-pool thread, so OperationTimedOut handlers do not run on the
                     // caller's thread.
-                    timeoutTimer = new Timer(delegate {
+                    Timer timer = null;
+                    timer = new Timer(delegate {
                                                            TimedOut = true;
                                                            var e = new OperationTimedOutEventArgs(Timeout);
                                                            OnOperationTimedOut(e);
-                                                           // The callback disposes whichever timer the field
-                                                           // holds when it fires. A Restart in the meantime may
-                                                           // already have replaced that timer.
-                                                           timeoutTimer.Dispose();
-                                                       }, null, Timeout, System.Threading.Timeout.Infinite);
+                                                           // The callback disposes its own timer, not the one
+                                                           // a Restart in the meantime put in the field.
+                                                           timer.Dispose();
+                                                       }, null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+                    timeoutTimer = timer;
+                    // Armed only once both are assigned, so even a very short timeout finds them.
+                    timer.Change(Timeout, System.Threading.Timeout.Infinite);
                 }
             }
         }

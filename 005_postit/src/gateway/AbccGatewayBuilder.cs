@@ -134,6 +134,7 @@ namespace postit.gateway
       AbccProcessDataChannelLocalPort = DefaultAbccProcessDataChannelLocalPort;
       AbccProcessDataChannelRemotePort = DefaultAbccProcessDataChannelRemotePort;
       MessageResponseTimeout = DefaultMessageAcknowledgmentTimeout;
+      AliveAcknowledgmentTimeout = DefaultAliveAcknowledgmentTimeout;
       // With the defaults a heartbeat goes out every 10000 ms while the gateway heartbeat timeout
       // is 20000 ms, so two intervals pass before it expires.
       HeartbeatInterval = DefaultHeartbeatInterval;
