@@ -319,6 +319,8 @@ namespace Anybus.IxvoVan {
                     this.CreateGateway();
                     this.gateway.Start();
                 } catch (GatewayCommunicationException) {
+                    // The failed gateway goes first; the retry loop builds its own.
+                    this.DestroyGateway();
                     this.CreateAndStartGatewayTask();
                     throw;
                 }
@@ -452,8 +454,9 @@ namespace Anybus.IxvoVan {
             // a successful retry or cancelled by Stop or Dispose.
             this.cancellationTokenSource = new CancellationTokenSource();
             // The token is passed both as the task state and as its cancellation token, so a
-            // source cancelled before the task is scheduled keeps it from running at all.
-            this.gatewayStartTask = Task.Factory.StartNew(this.StartGatewayAction, this.cancellationTokenSource.Token, this.cancellationTokenSource.Token);
+            // source cancelled before the task is scheduled keeps it from running at all. The
+            // unwrapped task ends when the loop does, so Dispose can wait for it.
+            this.gatewayStartTask = Task.Factory.StartNew(this.StartGatewayAction, this.cancellationTokenSource.Token, this.cancellationTokenSource.Token).Unwrap();
         }
 
         /// <summary>
@@ -461,7 +464,7 @@ namespace Anybus.IxvoVan {
         /// starts or the token is cancelled. Each failure is dropped without raising
         /// CommunicationException.
         /// </summary>
-        private async void StartGatewayAction(object cancellationTokenAsObject) {
+        private async Task StartGatewayAction(object cancellationTokenAsObject) {
             var cancellationToken = (CancellationToken)cancellationTokenAsObject;
 
             while (!cancellationToken.IsCancellationRequested) {
@@ -483,13 +486,18 @@ namespace Anybus.IxvoVan {
                 } catch (TaskCanceledException) {
                 }
 
-                if (this.cancellationTokenSource.IsCancellationRequested) {
+                // This run's own token: a later run has a source of its own.
+                if (cancellationToken.IsCancellationRequested) {
                     break;
                 }
 
                 // The attempt runs under the lock so Start, Stop, Reset and the status handler
                 // cannot interleave with building and starting the gateway.
                 lock (this.gatewayLock) {
+                    // A Stop or Dispose that came while this run waited for the lock ends it.
+                    if (cancellationToken.IsCancellationRequested) {
+                        break;
+                    }
                     try {
                         // The clock is stamped before the attempt, so the interval counts from
                         // when an attempt began, not when it failed.
