@@ -437,6 +437,14 @@ namespace NormeTra.UaBase
                             TraceBase<TraceStackModuleInfo>.Info(string.Format("Could not load private key from certificate at {0} using X509KeyStorageFlags {1} ({2})", filePath, curStorageFlag, ex));
                         }
 
+                        // A certificate whose private key can't be used is released and not
+                        // returned.
+                        if (untypedCert != null)
+                        {
+                            untypedCert.Dispose();
+                            untypedCert = null;
+                        }
+
                         // Only the exception from the second attempt is kept as the one rethrown
                         // when nothing loads.
                         if (errorCounter++ == 1)
@@ -468,10 +476,11 @@ namespace NormeTra.UaBase
                 {
                     // re-import certificate in machine keyset to ensure that full access is granted to private key (which must stay with machine store)
                     // this mitigates the issue where a certificate is stored by a wrong user in the Windows cert store
-                    if (isMachineStore)
+                    if (isMachineStore && untypedCert.PrivateKey is RSACryptoServiceProvider)
                     {
                         // The machine key container file name is derived from the RSA provider's
-                        // unique container name under the common application data folder.
+                        // unique container name under the common application data folder. Other
+                        // keys have no such file and are used as first loaded.
                         var sampleProvider = untypedCert.PrivateKey as RSACryptoServiceProvider;
 
                         var uniqueKeyContainerFilename = new StringBuilder();

@@ -23,8 +23,8 @@ namespace NormeTra.UaBase // Define the namespace for the type description provi
             // Lock the static object to ensure thread safety
             lock (s_lock)
             {
-                // Check if the dictionary contains the type
-                if (!s_descriptors.ContainsKey(type))
+                // Check if a provider is registered for the type; Clear empties only the cache
+                if (s_registered.Add(type))
                 {
                     // Create a new ModelTypeDescriptionProvider for the type
                     ModelTypeDescriptionProvider provider = new ModelTypeDescriptionProvider(TypeDescriptor.GetProvider(type));
@@ -60,6 +60,8 @@ namespace NormeTra.UaBase // Define the namespace for the type description provi
 
         // Define a static readonly object for lock
         static readonly object s_lock = new object();
+        // Define a static readonly set of the types that have a provider registered
+        static readonly HashSet<Type> s_registered = new HashSet<Type>();
         // Define a static readonly dictionary to store the type descriptors
         static readonly Dictionary<Type, ICustomTypeDescriptor> s_descriptors = new Dictionary<Type, ICustomTypeDescriptor>();
 
