@@ -458,10 +458,8 @@ internal sealed unsafe partial class RawEasyAEClient : CriticalFinalizerObject, 
     [HandleProcessCorruptedStateExceptions]
     protected void Dispose(bool disposing)
     {
-        if (!disposing)
-        {
-            ReleaseUnmanagedResources();
-        }
+        // Native resources are released on explicit disposal as well as on finalization.
+        ReleaseUnmanagedResources();
     }
     #endregion
 

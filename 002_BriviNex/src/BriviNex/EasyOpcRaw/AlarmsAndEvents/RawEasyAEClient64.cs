@@ -32,8 +32,8 @@ namespace BriviNex.EasyOpcRaw.AlarmsAndEvents
 		private ResourceManager stringManager;
 		/// <summary>
 		/// Pointers into the native engine, pump, mode and subscription table. They are only handed
-		/// to Module1 routines. The finalizer path (Destruct) is where the native side is torn
-		/// down.
+		/// to Module1 routines. Destruct, run on disposal and on finalization, is where the native
+		/// side is torn down.
 		/// </summary>
 		private unsafe CAEInnerEngine* m_pInnerEngine;
 		private uint m_IsolationCookie;
@@ -796,6 +796,9 @@ namespace BriviNex.EasyOpcRaw.AlarmsAndEvents
 
 		private void Dispose2()
 		{
+			// Finalization is suppressed after explicit disposal, so the native side is torn
+			// down here as well.
+			Destruct();
 		}
 		/// <summary>
 		/// Both a missing module and a missing engine throw, so callers never get null. The cast
@@ -895,8 +898,8 @@ namespace BriviNex.EasyOpcRaw.AlarmsAndEvents
 		[HandleProcessCorruptedStateExceptions]
 		protected void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			// Explicit disposal only runs Dispose2. Destruct is reached only on the finalization
-			// path.
+			// Explicit disposal runs Dispose2, which runs Destruct; finalization runs Destruct
+			// directly.
 			if (disposing)
 			{
 				Dispose2();

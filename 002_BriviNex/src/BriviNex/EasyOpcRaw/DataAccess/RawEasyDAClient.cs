@@ -513,15 +513,22 @@ namespace BriviNex.EasyOpcRaw.DataAccess
             int count = argumentsArray.Length;
             int[] handles = new int[count];
             // The engine lock is held across the whole batch, and the finally block releases it
-            // even when SubscribeItem throws. If item k throws, items 0..k-1 stay subscribed, but
-            // their handles are lost because the array is never returned.
+            // even when SubscribeItem throws. If item k throws, items 0..k-1 are unsubscribed
+            // again, since the array with their handles is never returned.
+            int subscribedCount = 0;
             Module1.EnterEngineLock((CEDAAbstractEngine*)this.m_pInnerEngine);
             try
             {
                 for (int index = 0; index < count; index++)
                 {
                     handles[index] = this.SubscribeItem(argumentsArray[index]);
+                    subscribedCount = index + 1;
                 }
+            }
+            catch
+            {
+                this.InternalUnsubscribeMultipleItems(System.Linq.Enumerable.Take(handles, subscribedCount));
+                throw;
             }
             finally
             {
@@ -533,12 +540,8 @@ namespace BriviNex.EasyOpcRaw.DataAccess
         protected void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         bool disposing)
         {
-            // Native resources are released only when disposing is false, the finalization path. A
-            // call with true does nothing here.
-            if (!disposing)
-            {
-                this.ReleaseUnmanagedResources();
-            }
+            // Native resources are released on explicit disposal as well as on finalization.
+            this.ReleaseUnmanagedResources();
         }
     }
 }

@@ -398,11 +398,12 @@ namespace BriviNex.EasyOpcRaw.DataAccess
 		#endregion
 
 		/// <summary>
-		/// Empty: a disposing call releases nothing here; native cleanup happens only through the
-		/// finalizing path.
+		/// A disposing call releases the native side as the finalizing path does, since
+		/// finalization is then suppressed.
 		/// </summary>
 		private void DestructDisposing()
 		{
+			this.DestructFinalizing();
 		}
 
 		// Implementation - event source
@@ -569,12 +570,22 @@ namespace BriviNex.EasyOpcRaw.DataAccess
 			int length = argumentsArray.Length;
 			int[] numArray = new int[length];
 			// The engine stays locked for the whole batch; the finally releases it even when one
-			// item fails, and that failure ends the remaining items.
+			// item fails, and that failure ends the remaining items. The items subscribed before
+			// it are unsubscribed again, since their handles are never returned.
+			int subscribedCount = 0;
 			this.m_pInnerEngine->Lock();
 			try
 			{
 				for (int index = 0; index < length; ++index)
+				{
 					numArray[index] = this.SubscribeItem(argumentsArray[index]);
+					subscribedCount = index + 1;
+				}
+			}
+			catch
+			{
+				this.InternalUnsubscribeMultipleItems(System.Linq.Enumerable.Take(numArray, subscribedCount));
+				throw;
 			}
 			finally
 			{
@@ -610,8 +621,8 @@ namespace BriviNex.EasyOpcRaw.DataAccess
 		public void Dispose()
 		{
 			this.Dispose(true);
-			// After explicit disposal the finalizer is suppressed, so DestructFinalizing never
-			// runs for this instance.
+			// After explicit disposal the finalizer is suppressed, so DestructFinalizing runs only
+			// once, through DestructDisposing.
 			GC.SuppressFinalize((Object)this);
 			GC.KeepAlive((Object)this);
 		}
