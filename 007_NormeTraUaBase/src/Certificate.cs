@@ -437,13 +437,8 @@ namespace NormeTra.UaBase
                             TraceBase<TraceStackModuleInfo>.Info(string.Format("Could not load private key from certificate at {0} using X509KeyStorageFlags {1} ({2})", filePath, curStorageFlag, ex));
                         }
 
-                        // A certificate whose private key can't be used is released and not
-                        // returned.
-                        if (untypedCert != null)
-                        {
-                            untypedCert.Dispose();
-                            untypedCert = null;
-                        }
+                        // A certificate whose private key can't be used is not returned.
+                        untypedCert = null;
 
                         // Only the exception from the second attempt is kept as the one rethrown
                         // when nothing loads.

@@ -84,7 +84,7 @@ internal static class CertificateHelper
 				{
 					certificate = item;
 				}
-				else if (IsNotValidYet(item) && !IsValid(certificate) && !IsNotValidYet(certificate))
+				else if (IsNotValidYet(item) && !IsValid(certificate))
 				{
 					certificate = item;
 				}

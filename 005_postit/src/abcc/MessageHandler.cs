@@ -76,10 +76,8 @@ namespace postit.abcc
 			//setup message channel                    
 			tcpClient = new TcpClient();
 
-			// Connecting blocks, and Build throws if the connection cannot be made, after
-			// releasing what was created.
-			try { tcpClient.Connect(messageHandlerBuilder.GetRemoteAddress(), messageHandlerBuilder.GetRemotePort()); }
-			catch { tcpClient.Close(); responseEvent.Dispose(); throw; }
+			// Connecting blocks, and Build throws if the connection cannot be made.
+			tcpClient.Connect(messageHandlerBuilder.GetRemoteAddress(), messageHandlerBuilder.GetRemotePort());
 
 			abccMessageStream = tcpClient.GetStream();
 
