@@ -335,7 +335,7 @@ namespace TORRELIO.Common
             
             // Built lazily, so single-byte types never copy the input. The copy is reversed only
             // when the source byte order differs from the host's.
-            var runInParallel = new Lazy<byte[]>
+            var hostOrderBytes = new Lazy<byte[]>
             (
                 () => isLittleEndian == BitConverter.IsLittleEndian
                     ? value.ToArray()
@@ -354,15 +354,15 @@ namespace TORRELIO.Common
             }
             else if (type == typeof(Int16))
             {                
-               result = BitConverter.ToInt16(runInParallel.Value, 0);
+               result = BitConverter.ToInt16(hostOrderBytes.Value, 0);
             }
             else if (type == typeof(Int32))
             {
-                result = BitConverter.ToInt32(runInParallel.Value, 0);
+                result = BitConverter.ToInt32(hostOrderBytes.Value, 0);
             }
             else if (type == typeof(Int64))
             {
-                result = BitConverter.ToInt64(runInParallel.Value, 0);
+                result = BitConverter.ToInt64(hostOrderBytes.Value, 0);
             }
             else if (type == typeof(Byte))
             {
@@ -370,15 +370,15 @@ namespace TORRELIO.Common
             }
             else if (type == typeof(UInt16))
             {
-                result = BitConverter.ToUInt16(runInParallel.Value, 0);
+                result = BitConverter.ToUInt16(hostOrderBytes.Value, 0);
             }
             else if (type == typeof(UInt32))
             {
-                result = BitConverter.ToUInt32(runInParallel.Value, 0);
+                result = BitConverter.ToUInt32(hostOrderBytes.Value, 0);
             }
             else if (type == typeof(UInt64))
             {
-                result = BitConverter.ToUInt64(runInParallel.Value, 0);
+                result = BitConverter.ToUInt64(hostOrderBytes.Value, 0);
             }
             else if (type == typeof(Char) || type == typeof(string))
             {
@@ -387,7 +387,7 @@ namespace TORRELIO.Common
             }
             else if (type == typeof(Single))
             {
-                result = BitConverter.ToSingle(runInParallel.Value, 0);
+                result = BitConverter.ToSingle(hostOrderBytes.Value, 0);
             }
             else
             {
