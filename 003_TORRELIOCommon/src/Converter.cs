@@ -211,8 +211,7 @@ namespace TORRELIO.Common
          Contract.Requires<ArgumentException>( input.Count >= 1, "Not enough bytes to parse." );
 
          // Any non-zero byte reads as true, matching the serialization rule in the class remarks.
-         bool ret = input[0] != 0;
-         return ret;
+         return input[0] != 0;
       }
 
       /// <summary>
@@ -229,8 +228,7 @@ namespace TORRELIO.Common
          Contract.Requires<ArgumentNullException>( input != null, "input" );
          Contract.Requires<ArgumentException>( input.Count >= 1, "Not enough bytes to parse." );
 
-         byte ret = input[0];
-         return ret;
+         return input[0];
       }
 
       /// <summary>
@@ -375,8 +373,7 @@ namespace TORRELIO.Common
 
          // The whole input is decoded, including any trailing zero bytes, because nothing trims at
          // a terminator.
-         string ret = StringEncoding.GetString( input.ToArray() );
-         return ret;
+         return StringEncoding.GetString( input.ToArray() );
       }
    }
 }

@@ -375,13 +375,11 @@ namespace TORRELIO.Common
          // Log the event.
          try
          {
-            bool ret = true;
-
             // WriteEntry takes the category as a short, so categories above 32767 wrap to negative
             // values.
             EventLog.WriteEntry( logSource, message, eventType, eventId, (short) category, timestamp.ToArray() );
 
-            return ret;
+            return true;
          }
          catch (Exception) { return false; }
       }

@@ -27,8 +27,7 @@ namespace TORRELIO.Common
 
          // A null args array or bad placeholders make String.Format throw, with the same behaviour
          // as a direct call.
-         string ret = String.Format( format, args );
-         return ret;
+         return String.Format( format, args );
       }
 
 
@@ -45,8 +44,7 @@ namespace TORRELIO.Common
 
          // ReadOnlyCollection wraps the list without copying, so later changes to the list show
          // through the returned view.
-         IReadOnlyList<T> ret = new ReadOnlyCollection<T>( list );
-         return ret;
+         return new ReadOnlyCollection<T>( list );
       }
 
       /// <summary>

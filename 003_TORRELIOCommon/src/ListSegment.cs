@@ -43,8 +43,7 @@ namespace TORRELIO.Common
                 Contract.Requires(index < Count);
 
                 // Indexes are relative to the window. Index 0 maps to list[offset].
-                var result = list[offset + index];
-                return result;
+                return list[offset + index];
             }
             set
             {
@@ -188,8 +187,7 @@ namespace TORRELIO.Common
             {
                 get
                 {
-                    var result = list[current];
-                    return result;
+                    return list[current];
                 }
             }
 

@@ -36,8 +36,7 @@ namespace TORRELIO.Common
             {
                 // The index is not checked against Count here. An index beyond the window reads
                 // items of the underlying list that lie outside it.
-                var result = list[offset + index];
-                return result;
+                return list[offset + index];
             }
         }
 
@@ -98,8 +97,7 @@ namespace TORRELIO.Common
             {
                 get
                 {
-                    var result = list[current];
-                    return result;
+                    return list[current];
                 }
             }
 

@@ -18,8 +18,7 @@ namespace TORRELIO.Common
                 "Not a valid range.");
             
             var indices = range.Split(':');
-            var result = Tuple.Create(indices[0], indices[1]);
-            return result;
+            return Tuple.Create(indices[0], indices[1]);
         }
 
         /// <summary>
@@ -74,8 +73,7 @@ namespace TORRELIO.Common
 
             // The column letters come first, then the one-based row. Example: (11, 27) gives
             // "AB12".
-            var result = string.Format("{1}{0}", rowIndex + 1, ColumnIndexToIdentifier(columnIndex));
-            return result;
+            return string.Format("{1}{0}", rowIndex + 1, ColumnIndexToIdentifier(columnIndex));
         }
     }
 }
