@@ -233,11 +233,11 @@ namespace postit.gateway
                     heartbeatAcknowledgeTimer.Stop();
                     OnHeartbeatAcknowledged(new HeartbeatAcknowledgedEventArgs(sendTime, TimeSpan.FromMilliseconds(heartbeatAcknowledgeTimer.ElapsedMilliseconds)));
                 }
-                catch (Exception eventArgs)
+                catch (Exception exception)
                 {
                     // Errors after cancellation come from shutdown and are not reported. Any error
                     // ends the heartbeat loop with no retry.
-                    if (!cancel.IsCancellationRequested) OnCommunicationError(new ExceptionEventArgs(eventArgs));
+                    if (!cancel.IsCancellationRequested) OnCommunicationError(new ExceptionEventArgs(exception));
                     break;
                 }
                 // The wait stays on this long-running thread, so heartbeats never wait for a pool
@@ -253,11 +253,11 @@ namespace postit.gateway
             while (!cancel.IsCancellationRequested)
             {
                 try { await this.Abcc.ReceiveMessagesAsync(); }
-                catch (Exception eventArgs)
+                catch (Exception exception)
                 {
                     // Errors after cancellation come from shutdown and are not reported. Any error
                     // ends the loop.
-                    if (!cancel.IsCancellationRequested) OnCommunicationError(new ExceptionEventArgs(eventArgs));
+                    if (!cancel.IsCancellationRequested) OnCommunicationError(new ExceptionEventArgs(exception));
                     break;
                 }
             }
@@ -300,11 +300,11 @@ namespace postit.gateway
                     continue;
                 }
                 try { await Abcc.ReceiveProcessDataAsync(); }
-                catch (Exception eventArgs)
+                catch (Exception exception)
                 {
                     // Errors after cancellation come from shutdown and are not reported. Any error
                     // stops receiving.
-                    if (!cancel.IsCancellationRequested) OnCommunicationError(new ExceptionEventArgs(eventArgs));
+                    if (!cancel.IsCancellationRequested) OnCommunicationError(new ExceptionEventArgs(exception));
                     break;
                 }
             }
