@@ -376,7 +376,7 @@ namespace postit.abcc
 			// Until this event fires, the data handler's endianness is unknown and both process
 			// data methods throw InvalidOperationException.
 			NetworkInstance.DataFormatRetrieved += (sender, e) => dataHandler.IsLittleEndianNetwork
-				= (bool)e.IsLittleEndian;
+				= e.IsLittleEndian;
 			// Mapping events build the process data layout in the order they arrive. A null offset
 			// appends the item after the current end of the mapped data.
 			NetworkInstance.ReadAdiMapped +=

@@ -356,7 +356,7 @@ namespace postit.abcc
 					// received 10 gives 266 ≤ 328, accepted. Received 150 gives 406 > 328,
 					// dropped.
 					int previousSequenceNumber = previousPdoReceivedSequenceNumber.Value;
-					int nextSequenceNumber = (int)receivedSequenceNumber;
+					int nextSequenceNumber = receivedSequenceNumber;
 					if (nextSequenceNumber < previousSequenceNumber)
 					{
 						nextSequenceNumber += 256;

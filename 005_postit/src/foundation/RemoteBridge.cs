@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using postit.message;
 using postit.remote;
 using TORRELIO.Common;
@@ -59,7 +58,7 @@ namespace TORRELIO.AnybusNetGateway.Foundation
             {
                 var data = new byte[4];
                 Converter.GetBytes(data, timeoutMs);
-                SetAttribute(GatewayProtocol.BridgeHeartbeatTimeoutAttribute, (IReadOnlyList<byte>) data);
+                SetAttribute(GatewayProtocol.BridgeHeartbeatTimeoutAttribute, data);
             }
 
             public byte GetMountedModuleState()

@@ -138,7 +138,7 @@ namespace postit.gateway
                 LocalAbccInstance localAbccInstance = new LocalAbccInstance();
                 // State updates pushed to the registered local instance are mirrored into
                 // Abcc.State.
-                localAbccInstance.AbccStateChanged += (object sender, EventArgs e) => Abcc.State = State.GetById((int)localAbccInstance.AbccState);
+                localAbccInstance.AbccStateChanged += (object sender, EventArgs e) => Abcc.State = State.GetById(localAbccInstance.AbccState);
                 localAbccObject.RegisterInstance(localAbccInstance);
                 CommandChannel.RegisterLocalObject(localAbccObject);
                 localAbccInstance.UpdateState(BridgeObject);

@@ -71,7 +71,7 @@ namespace postit.remote
 			for (int i = 0; i < convertedData.Length; i++)
 			{
 				// Element i comes from bytes 2i and 2i+1; a 6-byte reply yields three values.
-				convertedData[i] = (ushort)Converter.ToUInt16(new ReadOnlyListSegment<byte>(data, i*2, 2));
+				convertedData[i] = Converter.ToUInt16(new ReadOnlyListSegment<byte>(data, i*2, 2));
 			}
 			return convertedData;
 		}
