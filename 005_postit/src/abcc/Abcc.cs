@@ -457,8 +457,7 @@ namespace postit.abcc
 			Contract.Requires<ArgumentNullException>(message != null, "message");
 
 			// This blocks until the response arrives or the configured response timeout elapses.
-			var response = messageHandler.SendCommandReceiveResponse(message);
-			return response;
+			return messageHandler.SendCommandReceiveResponse(message);
 		}
 
 		/// <summary>

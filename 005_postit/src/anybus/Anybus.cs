@@ -21,8 +21,7 @@ namespace postit.anybus
 
         public static Anybus NewInstance(Abcc abcc) {
             Contract.Requires<ArgumentNullException>(abcc != null, "abcc");
-            var instance = new Anybus(abcc);
-            return instance;
+            return new Anybus(abcc);
         }
     }
 }

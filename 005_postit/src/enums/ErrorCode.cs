@@ -32,8 +32,7 @@ namespace postit.enums
 
             #endregion
 
-            byte result = (byte) code.id;
-            return result;
+            return (byte) code.id;
         }
 
         public static implicit operator int([NotNull] ErrorCode code)
@@ -44,8 +43,7 @@ namespace postit.enums
 
             #endregion
 
-            int result = code.id;
-            return result;
+            return code.id;
         }
 
         /// <summary>
@@ -60,8 +58,7 @@ namespace postit.enums
 
             #endregion
 
-            string result = code.error;
-            return result;
+            return code.error;
         }
 
         /// <exception cref="ArgumentException">Could not find an error code with the given id.</exception>

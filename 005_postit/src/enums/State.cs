@@ -38,8 +38,7 @@ namespace postit.enums
 
             #endregion
 
-            string result = state.name;
-            return result;
+            return state.name;
         }
 
         public static implicit operator byte([NotNull] State state)
@@ -51,8 +50,7 @@ namespace postit.enums
             #endregion
             
             // Every id defined here fits in a byte, so the cast loses nothing.
-            byte result = (byte) state.id;
-            return result;
+            return (byte) state.id;
         }
 
         /// <exception cref="ArgumentException">Could not find a state with the given id.</exception>

@@ -37,8 +37,7 @@ namespace postit.local
 		{
 			Contract.Requires<ArgumentNullException>(receivedCommandHandler != null, "receivedCommandHandler != null");
 
-			var localCommand = new LocalCommand(id, receivedCommandHandler);
-			return localCommand;
+			return new LocalCommand(id, receivedCommandHandler);
 		}
 	}
 }

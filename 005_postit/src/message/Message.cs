@@ -290,8 +290,7 @@ namespace postit.message
             
             // The payload uses the bytes produced by StringEncoding, so its length is not
             // necessarily the character count.
-            var result = NewResponse(StringEncoding.GetBytes(str));
-            return result;
+            return NewResponse(StringEncoding.GetBytes(str));
         }
 
         /// <summary>
@@ -316,8 +315,7 @@ namespace postit.message
             builder.SetCmdExt(cmdExt.ToList());
             builder.SetData(data.ToList());
 
-            var result = builder.Build();
-            return result;
+            return builder.Build();
         }
 
         /// <summary>
@@ -338,8 +336,7 @@ namespace postit.message
             // One byte holding the error code id, for example 0x0C for OUT_OF_RANGE.
             var data = new byte[] {(byte) code};
 
-            var result = NewErrorResponse(data);
-            return result;
+            return NewErrorResponse(data);
         }
 
         /// <summary>
@@ -365,8 +362,7 @@ namespace postit.message
             builder.SetData(data.ToList());
             builder.SetErrorFlag(true);
 
-            var result = builder.Build();
-            return result;
+            return builder.Build();
         }
 
         /// <summary>
@@ -479,8 +475,7 @@ namespace postit.message
 
                 // Build can still throw ArgumentException if the parsed flags have both the error
                 // and command bits set.
-                var result = builder.Build();
-                return result;
+                return builder.Build();
             }
         }
 
@@ -496,8 +491,7 @@ namespace postit.message
             
             #endregion
             
-            var result = messageHeader.ElementAt(DataSizeOffset);
-            return result;
+            return messageHeader.ElementAt(DataSizeOffset);
         }
 
         #endregion

@@ -18,8 +18,7 @@ namespace postit.network
 		{
 			Contract.Requires<ArgumentNullException>(abcc != null, "abcc != null");
 
-			var network = new Network(abcc);
-			return network;
+			return new Network(abcc);
 		}
 	}
 }

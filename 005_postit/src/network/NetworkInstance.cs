@@ -63,8 +63,7 @@ namespace postit.network
 			{
                 Contract.Requires<ArgumentNullException>(attr != null);
                 
-                byte result = attr.id;
-			    return result;
+			    return attr.id;
 			}
 
 			public static readonly Attribute NETWORK_TYPE = new Attribute(1);
@@ -84,8 +83,7 @@ namespace postit.network
 			{
                 Contract.Requires<ArgumentNullException>(code != null, "code != null");
                 
-                int result = code.id;
-			    return result;
+			    return code.id;
 			}
 
 			public static readonly CommandCode MAP_ADI_WRITE_AREA_COMMAND = new CommandCode(0x10);

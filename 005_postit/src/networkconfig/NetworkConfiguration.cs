@@ -29,8 +29,7 @@ namespace postit.networkconfig
 
             #endregion
 
-            var result = new NetworkConfiguration(abcc);
-            return result;
+            return new NetworkConfiguration(abcc);
         }
     }
 }

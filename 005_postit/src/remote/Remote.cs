@@ -38,9 +38,7 @@ namespace postit.remote
 			// The outgoing command is rebuilt with this object's id as destination, so callers
 			// never set the destination themselves.
 			Message command = message.NewCommandFromDestinationObjectId(id);
-			Message response = commandChannel != null ? commandChannel.SendCommandReceiveResponse(command) : abcc.SendCommandReceiveResponse(command);
-
-			return response;
+			return commandChannel != null ? commandChannel.SendCommandReceiveResponse(command) : abcc.SendCommandReceiveResponse(command);
 		}
 	}
 }

@@ -26,9 +26,7 @@ namespace postit.remote
 		{
 			Contract.Requires<ArgumentNullException>(command != null, "command != null");
 
-			Message response = Object.SendCommandReceiveResponse(command.NewCommandFromInstanceId(id));
-
-			return response;
+			return Object.SendCommandReceiveResponse(command.NewCommandFromInstanceId(id));
 		}
 
 		/// <summary>
