@@ -568,7 +568,7 @@ namespace postit.message
                 else
                 {
                     // Clears only bit 7 and leaves the command flag and command code unchanged.
-                    flags = flags &= ~ErrorMask;
+                    flags &= ~ErrorMask;
                 }
 
                 return this;
@@ -596,7 +596,7 @@ namespace postit.message
                 }
                 else
                 {
-                    flags = flags &= ~CommandMask;
+                    flags &= ~CommandMask;
                 }
                 return this;
             }
@@ -617,7 +617,7 @@ namespace postit.message
                 
                 // The old code bits are cleared first, so setting a new code replaces the previous
                 // one instead of ORing into it.
-                flags = flags &= ~CommandCodeMask;
+                flags &= ~CommandCodeMask;
                 flags |= commandCode;
 
                 return this;
