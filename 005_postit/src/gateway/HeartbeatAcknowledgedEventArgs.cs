@@ -3,7 +3,7 @@ using System;
 namespace postit.gateway
 {
   /// <summary>
-  /// Contains event data used in the <see cref="postit.gateway.ApplicationGateway.HeartbeatAcknowledged"/> event.
+  /// Contains event data used in the <see cref="postit.gateway.AbccGateway.HeartbeatAcknowledged"/> event.
   /// </summary>
   public class HeartbeatAcknowledgedEventArgs : EventArgs
   {
