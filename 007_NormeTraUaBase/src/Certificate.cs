@@ -476,12 +476,12 @@ namespace NormeTra.UaBase
                         // The machine key container file name is derived from the RSA provider's
                         // unique container name under the common application data folder. Other
                         // keys have no such file and are used as first loaded.
-                        var sampleProvider = untypedCert.PrivateKey as RSACryptoServiceProvider;
+                        var rsaProvider = untypedCert.PrivateKey as RSACryptoServiceProvider;
 
                         var uniqueKeyContainerFilename = new StringBuilder();
                         uniqueKeyContainerFilename.Append(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData));
                         uniqueKeyContainerFilename.Append(@"\Microsoft\Crypto\RSA\MachineKeys\");
-                        uniqueKeyContainerFilename.Append(sampleProvider.CspKeyContainerInfo.UniqueKeyContainerName);
+                        uniqueKeyContainerFilename.Append(rsaProvider.CspKeyContainerInfo.UniqueKeyContainerName);
 
                         // When the key container file is not present, the certificate is exported
                         // to PFX with an empty password and re-imported into the machine key set,
