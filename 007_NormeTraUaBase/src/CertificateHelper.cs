@@ -442,11 +442,9 @@ internal static class CertificateHelper
 			switch (applicationSettings.InstallationSettings.CertificateHashAlgorithm)
 			{
 			case "sha1":
-				result = 160;
-				return result;
+				return 160;
 			case "sha256":
-				result = 256;
-				return result;
+				return 256;
 			}
 			if (TraceStackModuleInfo.IncludeWarning)
 			{
