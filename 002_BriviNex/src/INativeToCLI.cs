@@ -10,7 +10,7 @@ using System.Runtime.InteropServices;
 [UnsafeValueType]
 internal struct NativeBlock116
 {
-	private long nhg;
+	private long storage;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 119)]
@@ -18,7 +18,7 @@ internal struct NativeBlock116
 [NativeCppClass]
 internal struct NativeBlock119
 {
-	private long obh;
+	private long storage;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 122)]
@@ -26,7 +26,7 @@ internal struct NativeBlock119
 [UnsafeValueType]
 internal struct NativeBlock122
 {
-	private long nhb;
+	private long storage;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 123)]
@@ -34,7 +34,7 @@ internal struct NativeBlock122
 [NativeCppClass]
 internal struct NativeBlock123
 {
-	private long oeu;
+	private long storage;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 27)]
@@ -42,7 +42,7 @@ internal struct NativeBlock123
 [UnsafeValueType]
 internal struct NativeBlock27
 {
-	private long ngs;
+	private long storage;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 129)]
@@ -50,7 +50,7 @@ internal struct NativeBlock27
 [UnsafeValueType]
 internal struct NativeBlock129
 {
-	private long nnc;
+	private long storage;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 135)]
@@ -58,7 +58,7 @@ internal struct NativeBlock129
 [NativeCppClass]
 internal struct NativeBlock135
 {
-	private long nxt;
+	private long storage;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 139)]
@@ -66,7 +66,7 @@ internal struct NativeBlock135
 [NativeCppClass]
 internal struct NativeBlock139
 {
-	private long npz;
+	private long storage;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 29)]
@@ -74,7 +74,7 @@ internal struct NativeBlock139
 [NativeCppClass]
 internal struct NativeBlock29
 {
-	private long ngt;
+	private long storage;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 150)]
@@ -82,7 +82,7 @@ internal struct NativeBlock29
 [UnsafeValueType]
 internal struct NativeBlock150
 {
-	private long ntg;
+	private long storage;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 30)]
@@ -90,7 +90,7 @@ internal struct NativeBlock150
 [UnsafeValueType]
 internal struct NativeBlock30
 {
-	private long ngl;
+	private long storage;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 31)]
@@ -98,7 +98,7 @@ internal struct NativeBlock30
 [UnsafeValueType]
 internal struct NativeBlock31
 {
-	private long ngr;
+	private long storage;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 173)]
@@ -106,7 +106,7 @@ internal struct NativeBlock31
 [NativeCppClass]
 internal struct NativeBlock173
 {
-	private long oex;
+	private long storage;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 32)]
@@ -114,5 +114,5 @@ internal struct NativeBlock173
 [NativeCppClass]
 internal struct NativeBlock32
 {
-	private long ngq;
+	private long storage;
 }
