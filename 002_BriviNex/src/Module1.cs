@@ -840,22 +840,22 @@ internal partial class Module1
 
     internal static void ThrowNestedLoadException(System.Exception innerException, System.Exception nestedException)
     {
-        throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
 
     internal static void ThrowLoadException(string errorMessage)
     {
-        throw new b.ModuleLoadException(errorMessage);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
     }
 
     internal static void ThrowLoadExceptionWithInner(string errorMessage, System.Exception innerException)
     {
-        throw new b.ModuleLoadException(errorMessage, innerException);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
     }
 
     internal static void RegisterUnloadHandler(System.EventHandler handler)
     {
-        b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -947,7 +947,7 @@ internal partial class Module1
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe void OnAppDomainInitFailed(b.LanguageSupport* support)
+    internal static unsafe void OnAppDomainInitFailed(CrtImplementationDetails.LanguageSupport* support)
     {
         SetHandleMessage((HandleCell*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         nao();
@@ -955,7 +955,7 @@ internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe void RegisterUnloadEvents(b.LanguageSupport* support)
+    internal static unsafe void RegisterUnloadEvents(CrtImplementationDetails.LanguageSupport* support)
     {
         SetHandleMessage((HandleCell*)support, "The C++ module failed to load during registration for the unload events.\n");
         RegisterUnloadHandler(new System.EventHandler(OnUnloadEvent));
@@ -1011,7 +1011,7 @@ internal partial class Module1
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
-    internal static unsafe void HandleUnloadFailure(b.LanguageSupport* support, System.Exception innerException)
+    internal static unsafe void HandleUnloadFailure(CrtImplementationDetails.LanguageSupport* support, System.Exception innerException)
     {
         try
         {
@@ -1036,14 +1036,14 @@ internal partial class Module1
     }
 
     [System.Security.SecurityCritical]
-    internal static unsafe b.LanguageSupport* AllocateContextHandle(b.LanguageSupport* support)
+    internal static unsafe CrtImplementationDetails.LanguageSupport* AllocateContextHandle(CrtImplementationDetails.LanguageSupport* support)
     {
         AllocateGcHandle((HandleCell*)support);
         return support;
     }
 
     [System.Security.SecurityCritical]
-    internal static unsafe void FreeContextHandle(b.LanguageSupport* support)
+    internal static unsafe void FreeContextHandle(CrtImplementationDetails.LanguageSupport* support)
     {
         FreeGcHandle((HandleCell*)support);
     }
@@ -1051,7 +1051,7 @@ internal partial class Module1
     [System.Security.SecurityCritical]
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void LoadModuleCore(b.LanguageSupport* support)
+    internal static unsafe void LoadModuleCore(CrtImplementationDetails.LanguageSupport* support)
     {
         bool counted = false;
         System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
@@ -1141,7 +1141,7 @@ internal partial class Module1
     [System.Diagnostics.DebuggerStepThrough]
     internal static System.ModuleHandle GetThisModuleHandle()
     {
-        return typeof(b.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
 
     /// <summary>

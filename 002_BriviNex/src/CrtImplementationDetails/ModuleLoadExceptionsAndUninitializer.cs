@@ -4,9 +4,8 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
 using System.Security;
 using System.Threading;
-using b;
 
-namespace b 
+namespace CrtImplementationDetails
 {
 	/// <summary>
 	/// Thrown when the mixed-mode module fails to initialize; serializable so it can cross
