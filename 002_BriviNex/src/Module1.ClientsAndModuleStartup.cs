@@ -16,7 +16,7 @@ internal partial class Module1
         {
             AfxThrowInvalidArgException();
         }
-        ilj((CAbstractClient*)(nint)self, (bool)OldValue);
+        ilj((CAbstractClient*)(nint)self, OldValue);
         if (imj((CAbstractClient*)(nint)self))
         {
             lhp(self);
@@ -287,7 +287,7 @@ internal partial class Module1
         {
             AfxThrowInvalidArgException();
         }
-        ilj((CAbstractClient*)(nint)self, (bool)OldValue);
+        ilj((CAbstractClient*)(nint)self, OldValue);
         if (imj((CAbstractClient*)(nint)self))
         {
             map(self);
@@ -767,7 +767,7 @@ internal partial class Module1
             EnterLock();
             entered = true;
         }
-        return (bool)(entered);
+        return entered;
     }
 
     [System.Security.SecurityCritical]
@@ -781,7 +781,7 @@ internal partial class Module1
             ExitLock();
             exited = true;
         }
-        return (bool)(exited);
+        return exited;
     }
 
     [System.Security.SecurityCritical]
@@ -790,7 +790,7 @@ internal partial class Module1
     internal static bool BeginInitialization()
     {
         EnsureLockInitialized();
-        return (bool)(HasStoredHandle());
+        return HasStoredHandle();
     }
 
     [System.Security.SecurityCritical]

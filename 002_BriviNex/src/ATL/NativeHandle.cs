@@ -8,7 +8,7 @@ namespace ATL
         [System.Runtime.CompilerServices.SpecialName]
         public static unsafe void ReleaseNativeState(NativeHandle* handle)
         {
-            Module1.ncn((NativeHandle*)(nint)handle);
+            Module1.ncn(handle);
         }
     }
 }
