@@ -195,10 +195,10 @@ internal partial class Module1
     tagVARIANT* pvargDest,
     tagVARIANT* pvarSrc)
   {
-    int num = VariantChangeTypeToCLSCompliant(pvargDest, pvarSrc, true);
+    int result = VariantChangeTypeToCLSCompliant(pvargDest, pvarSrc, true);
     // Any non-negative result, including a success code with information, is reported as plain 0;
     // failures pass through unchanged.
-    return num < 0 ? num : 0;
+    return result < 0 ? result : 0;
   }
 
   [SecuritySafeCritical]
@@ -770,13 +770,13 @@ internal partial class Module1
       return -2147467261;
     // pDest is cleared first so whatever it held before is released and not overwritten; if
     // clearing fails, that failure is returned and nothing is copied.
-    int num1 = VariantClear(pDest);
-    if (num1 >= 0)
+    int result = VariantClear(pDest);
+    if (result >= 0)
     {
       // The 24-byte variant is copied bitwise into pDest, so ownership of any contained resource
       // moves to pDest instead of being duplicated.
-      int num3 = lfk((void*) pDest, 24UL, (void*) e, 24UL);
-      switch (num3)
+      int copyError = memcpy_s((void*) pDest, 24UL, (void*) e, 24UL);
+      switch (copyError)
       {
         // Result codes 0 and 80 both count as a successful copy; 12 is reported as out of memory
         // and any other code as an invalid argument.
@@ -791,9 +791,9 @@ internal partial class Module1
           break;
       }
       *(short*) e = (short) 0;
-      num1 = 0;
+      result = 0;
     }
-    return num1;
+    return result;
   }
 
   internal static unsafe void ClearComObjectRoot(ATL.CComObjectRootBase* e)

@@ -568,7 +568,7 @@ namespace BriviNex.EasyOpcRaw.DataAccess
 		{
 			this.UpdateFromParameters();
 			int length = argumentsArray.Length;
-			int[] numArray = new int[length];
+			int[] handles = new int[length];
 			// The engine stays locked for the whole batch; the finally releases it even when one
 			// item fails, and that failure ends the remaining items. The items subscribed before
 			// it are unsubscribed again, since their handles are never returned.
@@ -578,13 +578,13 @@ namespace BriviNex.EasyOpcRaw.DataAccess
 			{
 				for (int index = 0; index < length; ++index)
 				{
-					numArray[index] = this.SubscribeItem(argumentsArray[index]);
+					handles[index] = this.SubscribeItem(argumentsArray[index]);
 					subscribedCount = index + 1;
 				}
 			}
 			catch
 			{
-				this.InternalUnsubscribeMultipleItems(System.Linq.Enumerable.Take(numArray, subscribedCount));
+				this.InternalUnsubscribeMultipleItems(System.Linq.Enumerable.Take(handles, subscribedCount));
 				throw;
 			}
 			finally
@@ -594,7 +594,7 @@ namespace BriviNex.EasyOpcRaw.DataAccess
 			// Keeps this object alive until the native calls above have finished, so the finalizer
 			// cannot release native state while they run.
 			GC.KeepAlive((Object)this);
-			return numArray;
+			return handles;
 		}
 
 		#endregion
