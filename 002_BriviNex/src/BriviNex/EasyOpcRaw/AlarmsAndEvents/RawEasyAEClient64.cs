@@ -794,7 +794,7 @@ namespace BriviNex.EasyOpcRaw.AlarmsAndEvents
 
 		#region Private and Protected Methods
 
-		private void Dispose2()
+		private void DestructDisposing()
 		{
 			// Finalization is suppressed after explicit disposal, so the native side is torn
 			// down here as well.
@@ -898,11 +898,11 @@ namespace BriviNex.EasyOpcRaw.AlarmsAndEvents
 		[HandleProcessCorruptedStateExceptions]
 		protected void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			// Explicit disposal runs Dispose2, which runs Destruct; finalization runs Destruct
-			// directly.
+			// Explicit disposal runs DestructDisposing, which runs Destruct; finalization runs
+			// Destruct directly.
 			if (disposing)
 			{
-				Dispose2();
+				DestructDisposing();
 			}
 			else
 			{
