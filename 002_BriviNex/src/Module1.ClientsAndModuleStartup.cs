@@ -686,7 +686,7 @@ internal partial class Module1
         // The pending value is cleared before the new value is stored, so GetStoredHandleValue
         // returns null until something sets it again.
         PendingHandle = null;
-        mzq(value);
+        SetLockObject(value);
     }
 
     [System.Security.SecurityCritical]
@@ -695,7 +695,7 @@ internal partial class Module1
     internal static bool HasStoredHandle()
     {
         int found;
-        if (mzr() == null)
+        if (GetLockObject() == null)
         {
             found = 0;
         }
@@ -734,7 +734,7 @@ internal partial class Module1
         LockDepth--;
         if (LockDepth == 0)
         {
-            mzs();
+            ReleaseLockObject();
         }
     }
 
@@ -742,14 +742,14 @@ internal partial class Module1
     [System.Diagnostics.DebuggerStepThrough]
     internal static void EnterLock()
     {
-        System.Threading.Monitor.Enter((object)mzr());
+        System.Threading.Monitor.Enter((object)GetLockObject());
     }
 
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
     internal static void ExitLock()
     {
-        System.Threading.Monitor.Exit((object)mzr());
+        System.Threading.Monitor.Exit((object)GetLockObject());
     }
 
     /// <summary>
@@ -815,9 +815,9 @@ internal partial class Module1
             var buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(256);
             // The start pointer is kept in encoded form through EncodePointer and has to be
             // decoded before it is used.
-            hnv = (delegate*<void>*)(nint)EncodePointer((void*)buffer);
-            hnz = hnv;
-            hny = 32uL;
+            __onexitbegin_m = (delegate*<void>*)(nint)EncodePointer((void*)buffer);
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size = 32uL;
             result = 1;
         }
         return result;
@@ -999,7 +999,7 @@ internal partial class Module1
         {
             // Only the caller that brings the shared counter to zero runs the final teardown; the
             // app exit notification runs for every caller.
-            var last = System.Threading.Interlocked.Decrement(ref hoi) == 0;
+            var last = System.Threading.Interlocked.Decrement(ref LoadedDomainCount) == 0;
             NotifyAppExit();
             if ((byte)(last ? 1 : 0) != 0)
             {
@@ -1017,7 +1017,7 @@ internal partial class Module1
         {
             // The decrement happens before the app exit notification, so the counter is already
             // released even if the notification throws.
-            bool last = (byte)(System.Threading.Interlocked.Decrement(ref hoi) == 0 ? 1 : 0) != 0;
+            bool last = (byte)(System.Threading.Interlocked.Decrement(ref LoadedDomainCount) == 0 ? 1 : 0) != 0;
             NotifyAppExit();
             if (last)
             {
@@ -1066,7 +1066,7 @@ internal partial class Module1
             }
             finally
             {
-                System.Threading.Interlocked.Increment(ref hoi);
+                System.Threading.Interlocked.Increment(ref LoadedDomainCount);
                 counted = true;
             }
             nbc(support);
