@@ -102,7 +102,7 @@ namespace CrtImplementationDetails
 		[SecuritySafeCritical]
 		internal void AddHandler(EventHandler handler)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			// Constrained region and delegate preparation compile the handler now, so it can run
 			// during unload without needing new JIT work.
 			RuntimeHelpers.PrepareConstrainedRegions();
@@ -111,13 +111,13 @@ namespace CrtImplementationDetails
 				RuntimeHelpers.PrepareConstrainedRegions();
 				// The ref flag records whether the lock was actually taken, so the finally
 				// releases it only in that case.
-				Monitor.Enter(ModuleUninitializer.@lock, ref flag);
+				Monitor.Enter(ModuleUninitializer.@lock, ref lockTaken);
 				RuntimeHelpers.PrepareDelegate((Delegate)handler);
 				this.Push((object)handler);
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 					Monitor.Exit(ModuleUninitializer.@lock);
 			}
 		}
@@ -143,12 +143,12 @@ namespace CrtImplementationDetails
 		[SecurityCritical]
 		private void SingletonDomainUnload(object source, EventArgs arguments)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
 				RuntimeHelpers.PrepareConstrainedRegions();
-				Monitor.Enter(ModuleUninitializer.@lock, ref flag);
+				Monitor.Enter(ModuleUninitializer.@lock, ref lockTaken);
 				// Handlers run while the lock is held, so a handler that registers another handler
 				// would block only if it ran on a different thread; the same thread re-enters the
 				// monitor.
@@ -167,7 +167,7 @@ namespace CrtImplementationDetails
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 					Monitor.Exit(ModuleUninitializer.@lock);
 			}
 		}
