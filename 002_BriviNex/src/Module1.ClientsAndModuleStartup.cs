@@ -1,10 +1,10 @@
 internal partial class Module1
 {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
-    internal static extern unsafe void delete(void* p0);
+    internal static extern unsafe void delete(void* memory);
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
-    internal static extern unsafe void delete(void* p0, ulong p1);
+    internal static extern unsafe void delete(void* memory, ulong size);
 
     /// <summary>
     /// Forwards the old flag to the base client first. The follow-up step runs only when imj then
