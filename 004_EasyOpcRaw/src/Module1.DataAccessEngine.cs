@@ -953,7 +953,7 @@ internal unsafe partial class Module1
 		{
 			AfxThrowInvalidArgException();
 		}
-		return ((BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)ipa((ld*)((IntPtr)e+0x32c))).AdaptableParameters;
+		return ((BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)GetHandleTarget((ld*)((IntPtr)e+0x32c))).AdaptableParameters;
 	}
 	internal static object ioq(BriviNex.EasyOpcRaw.AlarmsAndEvents.CAEInnerEngine* e)
 	{
@@ -961,7 +961,7 @@ internal unsafe partial class Module1
 		{
 			AfxThrowInvalidArgException();
 		}
-		return ((BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)ipa((ld*)((IntPtr)e+0x32c))).SharedParameters;
+		return ((BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)GetHandleTarget((ld*)((IntPtr)e+0x32c))).SharedParameters;
 	}
 	internal static void ior(BriviNex.EasyOpcRaw.AlarmsAndEvents.CAEInnerEngine* e, object value)
 	{
@@ -970,17 +970,17 @@ internal unsafe partial class Module1
 			AfxThrowInvalidArgException();
 		}
 		BriviNex.EasyOpc.AlarmsAndEvents.Engine.EasyAEAdaptableParameters p;
-		BriviNex.EasyOpc.AlarmsAndEvents.Engine.EasyAEAdaptableParameters s = ((BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)ipa((ld*)((IntPtr)e+0x32c))).AdaptableParameters;
+		BriviNex.EasyOpc.AlarmsAndEvents.Engine.EasyAEAdaptableParameters s = ((BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)GetHandleTarget((ld*)((IntPtr)e+0x32c))).AdaptableParameters;
 		// Assigning the same instance again changes nothing, which avoids detaching and
 		// reattaching the handler.
 		if (!Object.ReferenceEquals(value, s))
 		{
 			// The handler is removed from the old object before the swap, so the replaced
 			// parameters stop raising change notifications into this engine.
-			s.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(ipc((og*)((IntPtr)e+0x328)).AdaptableParametersOnPropertyChanged);
+			s.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(GetAeEnginePropertyUpdater((og*)((IntPtr)e+0x328)).AdaptableParametersOnPropertyChanged);
 			p = (BriviNex.EasyOpc.AlarmsAndEvents.Engine.EasyAEAdaptableParameters)value;
-			((BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)ipa((ld*)((IntPtr)e+0x32c))).AdaptableParameters = p;
-			p.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(ipc((og*)((IntPtr)e+0x328)).AdaptableParametersOnPropertyChanged);
+			((BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)GetHandleTarget((ld*)((IntPtr)e+0x32c))).AdaptableParameters = p;
+			p.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(GetAeEnginePropertyUpdater((og*)((IntPtr)e+0x328)).AdaptableParametersOnPropertyChanged);
 		}
 		return;
 	}
@@ -991,16 +991,16 @@ internal unsafe partial class Module1
 			AfxThrowInvalidArgException();
 		}
 		BriviNex.EasyOpc.AlarmsAndEvents.Engine.EasyAESharedParameters p;
-		BriviNex.EasyOpc.AlarmsAndEvents.Engine.EasyAESharedParameters s = ((BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)ipa((ld*)((IntPtr)e+0x32c))).SharedParameters;
+		BriviNex.EasyOpc.AlarmsAndEvents.Engine.EasyAESharedParameters s = ((BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)GetHandleTarget((ld*)((IntPtr)e+0x32c))).SharedParameters;
 		if (!Object.ReferenceEquals(value, s))
 		{
-			((BriviNex.BaseLib.ComponentParameters)s).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(ipc((og*)((IntPtr)e+0x328)).SharedParametersOnPropertyChanged);
+			((BriviNex.BaseLib.ComponentParameters)s).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(GetAeEnginePropertyUpdater((og*)((IntPtr)e+0x328)).SharedParametersOnPropertyChanged);
 			p = (BriviNex.EasyOpc.AlarmsAndEvents.Engine.EasyAESharedParameters)value;
-			((BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)ipa((ld*)((IntPtr)e+0x32c))).SharedParameters = p;
+			((BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)GetHandleTarget((ld*)((IntPtr)e+0x32c))).SharedParameters = p;
 			// iot receives the new shared parameters after they are stored and before the handler
 			// is attached. Anything raised during iot is therefore not seen by that handler.
 			iot(e, p);
-			((BriviNex.BaseLib.ComponentParameters)p).PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(ipc((og*)((IntPtr)e+0x328)).SharedParametersOnPropertyChanged);
+			((BriviNex.BaseLib.ComponentParameters)p).PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(GetAeEnginePropertyUpdater((og*)((IntPtr)e+0x328)).SharedParametersOnPropertyChanged);
 		}
 		return;
 	}
@@ -1010,19 +1010,19 @@ internal unsafe partial class Module1
 		{
 			AfxThrowInvalidArgException();
 		}
-		BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData s = (BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)ipa((ld*)((IntPtr)e+0x32c));
+		BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData s = (BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData)GetHandleTarget((ld*)((IntPtr)e+0x32c));
 		// On first use the slot at 0x32c can still be empty, so there is nothing to detach.
 		if (!Object.ReferenceEquals(s, null))
 		{
-			s.AdaptableParameters.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(ipc((og*)((IntPtr)e+0x328)).AdaptableParametersOnPropertyChanged);
-			((BriviNex.BaseLib.ComponentParameters)s.SharedParameters).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(ipc((og*)((IntPtr)e+0x328)).SharedParametersOnPropertyChanged);
+			s.AdaptableParameters.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(GetAeEnginePropertyUpdater((og*)((IntPtr)e+0x328)).AdaptableParametersOnPropertyChanged);
+			((BriviNex.BaseLib.ComponentParameters)s.SharedParameters).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(GetAeEnginePropertyUpdater((og*)((IntPtr)e+0x328)).SharedParametersOnPropertyChanged);
 		}
 		// The static data comes from StaticStorage, so engines that get the same instance share
 		// one set of parameters. Both handlers are attached to whatever instance is returned.
 		BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData r = BriviNex.BaseLib.Execution.StaticStorage.Value<BriviNex.EasyOpcRaw.AlarmsAndEvents.Internal.RawEasyAEClientStaticData>();
-		ipb((ld*)((IntPtr)e+0x32c), r);
-		r.AdaptableParameters.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(ipc((og*)((IntPtr)e+0x328)).AdaptableParametersOnPropertyChanged);
-		((BriviNex.BaseLib.ComponentParameters)r.SharedParameters).PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(ipc((og*)((IntPtr)e+0x328)).SharedParametersOnPropertyChanged);
+		SetHandleTarget((ld*)((IntPtr)e+0x32c), r);
+		r.AdaptableParameters.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(GetAeEnginePropertyUpdater((og*)((IntPtr)e+0x328)).AdaptableParametersOnPropertyChanged);
+		((BriviNex.BaseLib.ComponentParameters)r.SharedParameters).PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(GetAeEnginePropertyUpdater((og*)((IntPtr)e+0x328)).SharedParametersOnPropertyChanged);
 		return;
 	}
 	internal static void iow(BriviNex.EasyOpcRaw.AlarmsAndEvents.CAEInnerEngine* e)

@@ -18,15 +18,15 @@ internal partial class Module1
 {
 	/// <summary>
 	/// Returns the raw result of the conversion, so success codes other than zero reach the caller
-	/// unchanged, unlike ipx.
+	/// unchanged, unlike ChangeVariantTypeNonNegative.
 	/// </summary>
-	internal unsafe static int ioz(CAEInnerEngine* e, tagVARIANT* pvargDest, tagVARIANT* pvarSrc)
+	internal unsafe static int ChangeVariantTypeCompliant(CAEInnerEngine* e, tagVARIANT* pvargDest, tagVARIANT* pvarSrc)
 	{
 		return VariantChangeTypeToCLSCompliant(pvargDest, pvarSrc, true);
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static object ipa(void* e)
+	internal unsafe static object GetHandleTarget(void* e)
 	{
 		// Each handle slot holds a GCHandle as a 32-bit int, so this layout only works in a 32-bit
 		// process. A zero slot, left by a free function, makes FromIntPtr throw.
@@ -35,7 +35,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void* ipb(void* e, object t)
+	internal unsafe static void* SetHandleTarget(void* e, object t)
 	{
 		// Reuses the handle already in the slot instead of allocating one, so the slot must have
 		// been filled by an allocating function such as ipf first. The slot is returned so calls
@@ -46,14 +46,14 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static AEInnerEnginePropertyUpdater ipc(void* e)
+	internal unsafe static AEInnerEnginePropertyUpdater GetAeEnginePropertyUpdater(void* e)
 	{
 		return (AEInnerEnginePropertyUpdater)GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Target;
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void* ipd(void* e, AEInnerEnginePropertyUpdater t)
+	internal unsafe static void* SetAeEnginePropertyUpdater(void* e, AEInnerEnginePropertyUpdater t)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)e));
 		handle.Target = t;
@@ -86,7 +86,7 @@ internal partial class Module1
 		}
 		// The static data lives in the handle slot at offset 948; a null target makes the cast
 		// return null and the property access throw.
-		return ((RawEasyDAClientStaticData)ipa((byte*)e + 948)).AdaptableParameters;
+		return ((RawEasyDAClientStaticData)GetHandleTarget((byte*)e + 948)).AdaptableParameters;
 	}
 
 	internal unsafe static object ipo(CDAInnerEngine* e)
@@ -95,7 +95,7 @@ internal partial class Module1
 		{
 			AfxThrowInvalidArgException();
 		}
-		return ((RawEasyDAClientStaticData)ipa((byte*)e + 948)).SharedParameters;
+		return ((RawEasyDAClientStaticData)GetHandleTarget((byte*)e + 948)).SharedParameters;
 	}
 
 	internal unsafe static void ipp(CDAInnerEngine* e, object value)
@@ -104,7 +104,7 @@ internal partial class Module1
 		{
 			AfxThrowInvalidArgException();
 		}
-		RawEasyDAClientStaticData rawEasyDAClientStaticData = (RawEasyDAClientStaticData)ipa((byte*)e + 948);
+		RawEasyDAClientStaticData rawEasyDAClientStaticData = (RawEasyDAClientStaticData)GetHandleTarget((byte*)e + 948);
 		EasyDAAdaptableParameters adaptableParameters = rawEasyDAClientStaticData.AdaptableParameters;
 		// Replacing with the same instance is skipped; otherwise the same handler would be
 		// unsubscribed and added again.
@@ -112,10 +112,10 @@ internal partial class Module1
 		{
 			// Unsubscribe from the old parameters before swapping, so they no longer notify this
 			// engine after they are replaced.
-			adaptableParameters.PropertyChanged -= ipy((byte*)e + 944).AdaptableParametersOnPropertyChanged;
+			adaptableParameters.PropertyChanged -= GetDaPropertyUpdater((byte*)e + 944).AdaptableParametersOnPropertyChanged;
 			EasyDAAdaptableParameters adaptableParameters2 = (EasyDAAdaptableParameters)value;
 			rawEasyDAClientStaticData.AdaptableParameters = adaptableParameters2;
-			adaptableParameters2.PropertyChanged += ipy((byte*)e + 944).AdaptableParametersOnPropertyChanged;
+			adaptableParameters2.PropertyChanged += GetDaPropertyUpdater((byte*)e + 944).AdaptableParametersOnPropertyChanged;
 		}
 	}
 
@@ -125,17 +125,17 @@ internal partial class Module1
 		{
 			AfxThrowInvalidArgException();
 		}
-		RawEasyDAClientStaticData rawEasyDAClientStaticData = (RawEasyDAClientStaticData)ipa((byte*)e + 948);
+		RawEasyDAClientStaticData rawEasyDAClientStaticData = (RawEasyDAClientStaticData)GetHandleTarget((byte*)e + 948);
 		EasyDASharedParameters sharedParameters = rawEasyDAClientStaticData.SharedParameters;
 		if (!object.ReferenceEquals(value, sharedParameters))
 		{
-			((ComponentParameters)sharedParameters).PropertyChanged -= ipy((byte*)e + 944).SharedParametersOnPropertyChanged;
+			((ComponentParameters)sharedParameters).PropertyChanged -= GetDaPropertyUpdater((byte*)e + 944).SharedParametersOnPropertyChanged;
 			EasyDASharedParameters sharedParameters2 = (EasyDASharedParameters)value;
 			rawEasyDAClientStaticData.SharedParameters = sharedParameters2;
 			// ipr runs with the new parameters before the handler is attached, so changes it makes
 			// raise no notification here.
 			ipr(e, sharedParameters2);
-			((ComponentParameters)sharedParameters2).PropertyChanged += ipy((byte*)e + 944).SharedParametersOnPropertyChanged;
+			((ComponentParameters)sharedParameters2).PropertyChanged += GetDaPropertyUpdater((byte*)e + 944).SharedParametersOnPropertyChanged;
 		}
 	}
 
@@ -145,19 +145,19 @@ internal partial class Module1
 		{
 			AfxThrowInvalidArgException();
 		}
-		RawEasyDAClientStaticData rawEasyDAClientStaticData = (RawEasyDAClientStaticData)ipa((byte*)e + 948);
+		RawEasyDAClientStaticData rawEasyDAClientStaticData = (RawEasyDAClientStaticData)GetHandleTarget((byte*)e + 948);
 		// On the first call the slot has no target yet, so there are no handlers to remove.
 		if (!object.ReferenceEquals(rawEasyDAClientStaticData, null))
 		{
-			rawEasyDAClientStaticData.AdaptableParameters.PropertyChanged -= ipy((byte*)e + 944).AdaptableParametersOnPropertyChanged;
-			((ComponentParameters)rawEasyDAClientStaticData.SharedParameters).PropertyChanged -= ipy((byte*)e + 944).SharedParametersOnPropertyChanged;
+			rawEasyDAClientStaticData.AdaptableParameters.PropertyChanged -= GetDaPropertyUpdater((byte*)e + 944).AdaptableParametersOnPropertyChanged;
+			((ComponentParameters)rawEasyDAClientStaticData.SharedParameters).PropertyChanged -= GetDaPropertyUpdater((byte*)e + 944).SharedParametersOnPropertyChanged;
 		}
 		// The data comes from static storage, so engines that resolve to the same storage share
 		// one parameter set.
 		RawEasyDAClientStaticData value = BriviNex.BaseLib.Execution.StaticStorage.Value<RawEasyDAClientStaticData>();
-		ipb((byte*)e + 948, value);
-		value.AdaptableParameters.PropertyChanged += ipy((byte*)e + 944).AdaptableParametersOnPropertyChanged;
-		((ComponentParameters)value.SharedParameters).PropertyChanged += ipy((byte*)e + 944).SharedParametersOnPropertyChanged;
+		SetHandleTarget((byte*)e + 948, value);
+		value.AdaptableParameters.PropertyChanged += GetDaPropertyUpdater((byte*)e + 944).AdaptableParametersOnPropertyChanged;
+		((ComponentParameters)value.SharedParameters).PropertyChanged += GetDaPropertyUpdater((byte*)e + 944).SharedParametersOnPropertyChanged;
 	}
 
 	internal unsafe static void ipu(CDAInnerEngine* e)
@@ -211,7 +211,7 @@ internal partial class Module1
 		return (CEDAAbstractItem*)result;
 	}
 
-	internal unsafe static int ipx(CDAInnerEngine* e, tagVARIANT* pvargDest, tagVARIANT* pvarSrc)
+	internal unsafe static int ChangeVariantTypeNonNegative(CDAInnerEngine* e, tagVARIANT* pvargDest, tagVARIANT* pvarSrc)
 	{
 		int num = VariantChangeTypeToCLSCompliant(pvargDest, pvarSrc, true);
 		int result;
@@ -229,14 +229,14 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static DAInnerEnginePropertyUpdater ipy(void* e)
+	internal unsafe static DAInnerEnginePropertyUpdater GetDaPropertyUpdater(void* e)
 	{
 		return (DAInnerEnginePropertyUpdater)GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Target;
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void* ipz(void* e, DAInnerEnginePropertyUpdater t)
+	internal unsafe static void* SetDaPropertyUpdater(void* e, DAInnerEnginePropertyUpdater t)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)e));
 		handle.Target = t;
