@@ -97,8 +97,7 @@ namespace TORRELIO.Common
                 throw new ArgumentException("You must pass a lambda of the form: 'n => n.PropertyName'.");
 
             // For a nested lambda like n => n.A.B this yields only the last member, "B".
-            string propertyName = operand.Member.Name;
-            return propertyName;
+            return operand.Member.Name;
         }
 
         public static string GetPropertyName<T>(Expression<Func<T>> expression)
@@ -110,8 +109,7 @@ namespace TORRELIO.Common
             if (body == null)
                 throw new ArgumentException("You must pass a lambda of the form: '() => Class.Property' or '() => object.Property'.");
 
-            string propertyName = body.Member.Name;
-            return propertyName;
+            return body.Member.Name;
         }
 
         public static string HexDump(IEnumerable<byte> bytesToDump)
