@@ -1,7 +1,7 @@
 using System.Net;
 using TORRELIO.AnybusNetGateway.Foundation;
 using TORRELIO.Common;
-using Settings = TORRELIO.AnybusNetGateway.Properties.Resources;
+using TORRELIO.AnybusNetGateway.Properties;
 
 namespace TORRELIO.AnybusNetGateway
 {
@@ -17,7 +17,7 @@ namespace TORRELIO.AnybusNetGateway
         /// The IP address.
         /// </param>
         public GatewayEventLogger(IPAddress ipAddress)
-            : base(string.Format(Settings.GatewayEventLog_LogSource, ipAddress.ToString()), Settings.GatewayEventLog_LogName)
+            : base(string.Format(Resources.GatewayEventLog_LogSource, ipAddress.ToString()), Resources.GatewayEventLog_LogName)
         {
         }
     }
