@@ -785,11 +785,11 @@ namespace TORRELIO.AnybusNetGateway
         /// <summary>
         /// Range of the alive counter values.
         /// </summary>
-        private const byte HeartbeatMinValue = 1;
+        private const byte AliveCounterMinValue = 1;
         /// <summary>
         /// The alive counter cycles 1 to 99 and never takes 0, e.g. 98, 99, 1, 2.
         /// </summary>
-        private const byte HeartbeatMaxValue = 99;
+        private const byte AliveCounterMaxValue = 99;
 
         /// <summary>
         /// Class for building Anybus Communicator gateway connections.
@@ -1086,7 +1086,7 @@ namespace TORRELIO.AnybusNetGateway
             this.itToPlcAlive = ApplicationDataFactory.NewUnsignedByteInstance( nextAdiIdNumber++, 1 );
             this.plcToItAlive = ApplicationDataFactory.NewUnsignedByteInstance( nextAdiIdNumber++, 1 );
             // The counter starts at the low end of its range, never at 0.
-            this.itToPlcAlive[ 0 ] = HeartbeatMinValue;
+            this.itToPlcAlive[ 0 ] = AliveCounterMinValue;
             // ValueRead starts the acknowledge timer when the value is taken for sending;
             // ValueChanged on the PLC copy detects the echo.
             this.itToPlcAlive.ValueRead += this.itToPlcAlive_ValueRead;
@@ -1504,9 +1504,9 @@ namespace TORRELIO.AnybusNetGateway
                 }
 
                 // Roll over from 99 to 1.
-                if ( this.itToPlcAlive[ 0 ] >= HeartbeatMaxValue )
+                if ( this.itToPlcAlive[ 0 ] >= AliveCounterMaxValue )
                 {
-                    this.itToPlcAlive[ 0 ] = HeartbeatMinValue;
+                    this.itToPlcAlive[ 0 ] = AliveCounterMinValue;
                 }
                 else
                 {
