@@ -740,7 +740,7 @@ namespace TORRELIO.AnybusNetGateway
                             this.containingGateway.GatewayEventLogger.LogEvent(
                                 GatewayEventId.AbccIOData_ItToPlc_MessageTimeout,
                                 string.Format( "{0}: The PLC did not acknowledge the message in {1}ms.", this.Name, acknowledgmentTimeoutMS ),
-                                BitConverter.GetBytes( acknowledgmentTimeoutMS ).ToArray() );
+                                BitConverter.GetBytes( acknowledgmentTimeoutMS ) );
 
                             throw new FieldbusTimeoutException( Common.ExtensionMethods.Format( "The PLC did not acknowledge the message in {0} milliseconds.", acknowledgmentTimeoutMS ) );
                         }
