@@ -56,11 +56,9 @@ namespace TORRELIO.AnybusNetGateway
 
             // We cannot create an immutable list without subclassing List<Type>, and we do not
             // want to expose this implementation, so we create a new collection instead.
-            var result = new ParameterCollection { previousParameters = this, parameterType = type, numberOfElements = numberOfElements };
-
             // This collection is left unchanged, so one prefix can be shared by many collections.
             // For example, Empty.Add(int).Add(byte, 4) yields (int, 1) and then (byte, 4).
-            return result;
+            return new ParameterCollection { previousParameters = this, parameterType = type, numberOfElements = numberOfElements };
         }
 
         /// <summary>
