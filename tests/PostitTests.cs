@@ -360,15 +360,15 @@ namespace Tests
                         if (stream.ReadAtLeast(header, header.Length, false) < header.Length) return;
                         var data = new byte[header[5]];
                         stream.ReadExactly(data);
-                        if (i == 0) Thread.Sleep(400);
+                        if (i == 0) Thread.Sleep(1500);
                         header[4] &= 0xBF;
                         stream.Write(header.Concat(data).ToArray());
                     }
                 });
-                using (var channel = new TORRELIO.AnybusNetGateway.Foundation.CommandChannel(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port, 200))
+                using (var channel = new TORRELIO.AnybusNetGateway.Foundation.CommandChannel(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port, 1000))
                 {
                     Assert.Throws<TimeoutException>(() => channel.SendCommandReceiveResponse(Command(1, 1, 1, 0, 0, 0xEE)));
-                    Thread.Sleep(400);
+                    Thread.Sleep(1500);
                     // 256 commands later the source id is the timed-out command's again.
                     for (int i = 1; i <= 256; i++)
                     {
