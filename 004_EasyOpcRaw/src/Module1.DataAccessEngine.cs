@@ -1047,7 +1047,7 @@ internal unsafe partial class Module1
 		hpp((CEasyAbstractEngine*)e);
 		return;
 	}
-	internal static CEAEAbstractSubscription* ioy(BriviNex.EasyOpcRaw.AlarmsAndEvents.CAEInnerEngine* e)
+	internal static CEAEAbstractSubscription* CreateAeSubscription(BriviNex.EasyOpcRaw.AlarmsAndEvents.CAEInnerEngine* e)
 	{
 		if (e == null)
 		{
@@ -1056,24 +1056,24 @@ internal unsafe partial class Module1
 		// The same allocation guard applies to the 0x120-byte subscription: it is released only if
 		// hbk throws.
 		BriviNex.EasyOpcRaw.AlarmsAndEvents.CAEInnerSubscription* p = (BriviNex.EasyOpcRaw.AlarmsAndEvents.CAEInnerSubscription*)@new(0x120);
-		bool t = false;
+		bool constructed = false;
 		BriviNex.EasyOpcRaw.AlarmsAndEvents.CAEInnerSubscription* s;
 		try
 		{
 			if (p != null)
 			{
 				s = hbk(p, 1);
-				t = true;
+				constructed = true;
 			}
 			else
 			{
 				s = null;
-				t = true;
+				constructed = true;
 			}
 		}
 		finally
 		{
-			if (!t)
+			if (!constructed)
 			{
 				___CxxCallUnwindDelDtor((delegate*<void*, void>)(&fqa), (void*)p);
 			}

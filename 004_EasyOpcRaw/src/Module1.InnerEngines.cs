@@ -38,8 +38,8 @@ internal partial class Module1
 	internal unsafe static void* SetHandleTarget(void* e, object t)
 	{
 		// Reuses the handle already in the slot instead of allocating one, so the slot must have
-		// been filled by an allocating function such as ipf first. The slot is returned so calls
-		// can be chained.
+		// been filled by an allocating function such as AllocAeEnginePropertyUpdaterHandle first.
+		// The slot is returned so calls can be chained.
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)e));
 		handle.Target = t;
 		return e;
@@ -62,7 +62,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void ipe(void* e)
+	internal unsafe static void FreeAeEnginePropertyUpdaterHandle(void* e)
 	{
 		// The slot is zeroed after Free so a second read fails at FromIntPtr instead of using a
 		// handle that was released.
@@ -72,7 +72,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecuritySafeCritical]
-	internal unsafe static void* ipf(void* e)
+	internal unsafe static void* AllocAeEnginePropertyUpdaterHandle(void* e)
 	{
 		*(int*)e = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt32();
 		return e;
@@ -810,20 +810,20 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static void ivk(COPCEAIDList* e)
+	internal unsafe static void DisposeEventAttributeIdList(COPCEAIDList* e)
 	{
 		iwl((CMPACAttributeList*)e);
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static EasyAENotificationEventHandler ixc(void* e)
+	internal unsafe static EasyAENotificationEventHandler GetAeNotificationHandler(void* e)
 	{
 		return (EasyAENotificationEventHandler)GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Target;
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void* ixd(void* e, EasyAENotificationEventHandler t)
+	internal unsafe static void* SetAeNotificationHandler(void* e, EasyAENotificationEventHandler t)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)e));
 		handle.Target = t;
