@@ -160,7 +160,7 @@ internal partial class Module1
 		((ComponentParameters)value.SharedParameters).PropertyChanged += GetDaPropertyUpdater((byte*)e + 944).SharedParametersOnPropertyChanged;
 	}
 
-	internal unsafe static void ipu(CDAInnerEngine* e)
+	internal unsafe static void ReleaseDaEngine(CDAInnerEngine* e)
 	{
 		if (e == null)
 		{
@@ -169,7 +169,7 @@ internal partial class Module1
 		hpo((CEasyAbstractEngine*)e);
 	}
 
-	internal unsafe static void ipv(CDAInnerEngine* e)
+	internal unsafe static void TerminateDaEngine(CDAInnerEngine* e)
 	{
 		if (e == null)
 		{
@@ -178,7 +178,7 @@ internal partial class Module1
 		hpp((CEasyAbstractEngine*)e);
 	}
 
-	internal unsafe static CEDAAbstractItem* ipw(CDAInnerEngine* e)
+	internal unsafe static CEDAAbstractItem* CreateDaItem(CDAInnerEngine* e)
 	{
 		if (e == null)
 		{
@@ -245,7 +245,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void iqa(void* e)
+	internal unsafe static void FreeDaPropertyUpdaterHandle(void* e)
 	{
 		GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Free();
 		*(int*)e = 0;
@@ -253,7 +253,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecuritySafeCritical]
-	internal unsafe static void* iqb(void* e)
+	internal unsafe static void* AllocDaPropertyUpdaterHandle(void* e)
 	{
 		*(int*)e = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt32();
 		return e;
@@ -408,7 +408,8 @@ internal partial class Module1
 		{
 			AfxThrowInvalidArgException();
 		}
-		// Same allocate-then-construct pattern as ipw: the memory is released only if iom throws.
+		// Same allocate-then-construct pattern as CreateDaItem: the memory is released only if iom
+		// throws.
 		CAEInnerEngine* ptr = (CAEInnerEngine*)@new(1148u);
 		bool flag = false;
 		CAEInnerEngine* result;
