@@ -266,16 +266,16 @@ internal partial class Module1
 
 	internal unsafe static void iqk(CDAInnerItem* e)
 	{
-		if (object.ReferenceEquals(iqo((byte*)e + 196), null))
+		if (object.ReferenceEquals(ReadRawDaClient((byte*)e + 196), null))
 		{
 			AfxThrowInvalidArgException();
 		}
-		iqn((byte*)e + 196).UnsubscribeAllItems();
+		GetRawDaClient((byte*)e + 196).UnsubscribeAllItems();
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void iql(void* e)
+	internal unsafe static void FreeServerDescriptorHandle(void* e)
 	{
 		GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Free();
 		*(int*)e = 0;
@@ -283,27 +283,27 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecuritySafeCritical]
-	internal unsafe static void* iqm(void* e)
+	internal unsafe static void* AllocServerDescriptorHandle(void* e)
 	{
 		*(int*)e = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt32();
 		return e;
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static RawEasyDAClient32 iqn(void* e)
+	internal unsafe static RawEasyDAClient32 GetRawDaClient(void* e)
 	{
 		return (RawEasyDAClient32)GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Target;
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static RawEasyDAClient32 iqo(void* e)
+	internal unsafe static RawEasyDAClient32 ReadRawDaClient(void* e)
 	{
 		return (RawEasyDAClient32)GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Target;
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void iqp(void* e)
+	internal unsafe static void FreeRawDaClientHandle(void* e)
 	{
 		GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Free();
 		*(int*)e = 0;
@@ -311,7 +311,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecuritySafeCritical]
-	internal unsafe static void* iqq(void* e)
+	internal unsafe static void* AllocRawDaClientHandle(void* e)
 	{
 		*(int*)e = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt32();
 		return e;
@@ -319,7 +319,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void iqr(void* e)
+	internal unsafe static void FreeDaItemDescriptorHandle(void* e)
 	{
 		GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Free();
 		*(int*)e = 0;
@@ -327,7 +327,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecuritySafeCritical]
-	internal unsafe static void* iqs(void* e)
+	internal unsafe static void* AllocDaItemDescriptorHandle(void* e)
 	{
 		*(int*)e = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt32();
 		return e;
@@ -335,7 +335,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void iqt(void* e)
+	internal unsafe static void FreeDaGroupParametersHandle(void* e)
 	{
 		GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Free();
 		*(int*)e = 0;
@@ -343,7 +343,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecuritySafeCritical]
-	internal unsafe static void* iqu(void* e)
+	internal unsafe static void* AllocDaGroupParametersHandle(void* e)
 	{
 		*(int*)e = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt32();
 		return e;
@@ -351,7 +351,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void iqv(void* e)
+	internal unsafe static void FreeDaItemChangedHandle(void* e)
 	{
 		GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Free();
 		*(int*)e = 0;
@@ -359,7 +359,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecuritySafeCritical]
-	internal unsafe static void* iqw(void* e)
+	internal unsafe static void* AllocDaItemChangedHandle(void* e)
 	{
 		*(int*)e = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt32();
 		return e;
@@ -592,14 +592,14 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static ServerDescriptor itv(void* e)
+	internal unsafe static ServerDescriptor GetServerDescriptor(void* e)
 	{
 		return (ServerDescriptor)GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Target;
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void* itw(void* e, ServerDescriptor t)
+	internal unsafe static void* SetServerDescriptor(void* e, ServerDescriptor t)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)e));
 		handle.Target = t;
@@ -608,7 +608,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void* itx(void* e, RawEasyDAClient32 t)
+	internal unsafe static void* SetRawDaClient(void* e, RawEasyDAClient32 t)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)e));
 		handle.Target = t;
@@ -616,14 +616,14 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static DAItemDescriptor ity(void* e)
+	internal unsafe static DAItemDescriptor GetDaItemDescriptor(void* e)
 	{
 		return (DAItemDescriptor)GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Target;
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void* itz(void* e, DAItemDescriptor t)
+	internal unsafe static void* SetDaItemDescriptor(void* e, DAItemDescriptor t)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)e));
 		handle.Target = t;
@@ -631,14 +631,14 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static DAGroupParameters iua(void* e)
+	internal unsafe static DAGroupParameters GetDaGroupParameters(void* e)
 	{
 		return (DAGroupParameters)GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Target;
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void* iub(void* e, DAGroupParameters t)
+	internal unsafe static void* SetDaGroupParameters(void* e, DAGroupParameters t)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)e));
 		handle.Target = t;
@@ -646,14 +646,14 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static EasyDAItemChangedEventHandler iuc(void* e)
+	internal unsafe static EasyDAItemChangedEventHandler GetDaItemChangedHandler(void* e)
 	{
 		return (EasyDAItemChangedEventHandler)GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Target;
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void* iud(void* e, EasyDAItemChangedEventHandler t)
+	internal unsafe static void* SetDaItemChangedHandler(void* e, EasyDAItemChangedEventHandler t)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)e));
 		handle.Target = t;
@@ -661,20 +661,20 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static EasyDAItemSubscriptionArguments iue(void* e)
+	internal unsafe static EasyDAItemSubscriptionArguments GetDaSubscriptionArguments(void* e)
 	{
 		return (EasyDAItemSubscriptionArguments)GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Target;
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static EasyDAItemSubscriptionArguments iuf(void* e)
+	internal unsafe static EasyDAItemSubscriptionArguments ReadDaSubscriptionArguments(void* e)
 	{
 		return (EasyDAItemSubscriptionArguments)GCHandle.FromIntPtr(new IntPtr(*(int*)e)).Target;
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void* iug(void* e, EasyDAItemSubscriptionArguments t)
+	internal unsafe static void* SetDaSubscriptionArguments(void* e, EasyDAItemSubscriptionArguments t)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)e));
 		handle.Target = t;
