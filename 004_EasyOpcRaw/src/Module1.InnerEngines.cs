@@ -573,19 +573,19 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static CDAInnerItem** itj(void* e)
+	internal unsafe static CDAInnerItem** GetInnerItemPointerSlot(void* e)
 	{
 		return *(CDAInnerItem***)e;
 	}
 
-	internal unsafe static void itk(void* e)
+	internal unsafe static void ReleaseInnerItemSlot(void* e)
 	{
 		// The value is passed to lbj and then the slot is zeroed, so a second call passes zero.
 		lbj(*(int*)e);
 		*(int*)e = 0;
 	}
 
-	internal unsafe static void itq(void* e)
+	internal unsafe static void ReleaseInnerItemSlotHandle(void* e)
 	{
 		lbj(*(int*)e);
 		*(int*)e = 0;
@@ -681,19 +681,19 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static void iuj(void* e)
+	internal unsafe static void ReleaseInnerHandleSlotJ(void* e)
 	{
 		lbj(*(int*)e);
 		*(int*)e = 0;
 	}
 
-	internal unsafe static void iul(void* e)
+	internal unsafe static void ReleaseInnerHandleSlotK(void* e)
 	{
 		lbj(*(int*)e);
 		*(int*)e = 0;
 	}
 
-	internal unsafe static void iun(void* e)
+	internal unsafe static void ReleaseComVariantSlot(void* e)
 	{
 		// Only a non-null pointer is passed to ius; the slot is zeroed either way.
 		CComVariant* ptr = *(CComVariant**)e;
