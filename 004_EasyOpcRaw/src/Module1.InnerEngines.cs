@@ -370,11 +370,11 @@ internal partial class Module1
 		return *(int*)((byte*)e + 8);
 	}
 
-	internal unsafe static void irf(_ATL_MODULE70* e)
+	internal unsafe static void EmptyAtlModuleCleanup(_ATL_MODULE70* e)
 	{
 	}
 
-	internal unsafe static int irh(CInnerModule* e, IRegistrarBase* pRegistrar)
+	internal unsafe static int RegisterModuleStub(CInnerModule* e, IRegistrarBase* pRegistrar)
 	{
 		return 0;
 	}
@@ -470,7 +470,7 @@ internal partial class Module1
 		return (CEDAAbstractEngine*)result;
 	}
 
-	internal unsafe static void irr(uint dwExceptionCode, uint dwExceptionFlags)
+	internal unsafe static void RaiseWin32Exception(uint dwExceptionCode, uint dwExceptionFlags)
 	{
 		RaiseException(dwExceptionCode, dwExceptionFlags, 0u, null);
 	}
@@ -529,7 +529,7 @@ internal partial class Module1
 		return iry(e);
 	}
 
-	internal unsafe static void isc(CDAInnerPump* e)
+	internal unsafe static void DisposeDaPump(CDAInnerPump* e)
 	{
 		if (e == null)
 		{
@@ -538,7 +538,7 @@ internal partial class Module1
 		irz(e);
 	}
 
-	internal unsafe static void ise(CDAInnerPump* e, CEasyEvent* Event)
+	internal unsafe static void RaiseDaPumpEvent(CDAInnerPump* e, CEasyEvent* Event)
 	{
 		if (e == null)
 		{
@@ -557,7 +557,7 @@ internal partial class Module1
 	/// <summary>
 	/// Only the null check runs; the exception argument is not used.
 	/// </summary>
-	internal unsafe static void isf(CDAInnerPump* e, Exception exception)
+	internal unsafe static void OnDaPumpError(CDAInnerPump* e, Exception exception)
 	{
 		if (e == null)
 		{
@@ -565,7 +565,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void isg(CDAInnerPump* e, Exception exception)
+	internal unsafe static void OnDaPumpException(CDAInnerPump* e, Exception exception)
 	{
 		if (e == null)
 		{
@@ -807,7 +807,7 @@ internal partial class Module1
 		while (num4 > 0);
 	}
 
-	internal unsafe static void ivj(CException* e)
+	internal unsafe static void EmptyExceptionCleanup(CException* e)
 	{
 	}
 
