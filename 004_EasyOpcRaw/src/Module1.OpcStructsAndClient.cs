@@ -102,7 +102,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal static unsafe void jdh(COPCGroupParameters* e)
+	internal static unsafe void NoOpGroupParametersCleanup(COPCGroupParameters* e)
 	{
 	}
 
@@ -566,29 +566,29 @@ internal partial class Module1
 		return (Quality & 192) == 192;
 	}
 
-	internal static unsafe COPCItemDef* jeh(COPCItemDef* e)
+	internal static unsafe COPCItemDef* InitializeItemDefinition(COPCItemDef* e)
 	{
 		InitOPCItemDef((tagOPCITEMDEF*)e);
 		return e;
 	}
 
-	internal static unsafe void jei(COPCItemDef* e)
+	internal static unsafe void ReleaseItemDefinition(COPCItemDef* e)
 	{
 		DoneOPCItemDef((tagOPCITEMDEF*)e);
 	}
 
-	internal static unsafe COPCItemVQT* jej(COPCItemVQT* e)
+	internal static unsafe COPCItemVQT* InitializeItemVqt(COPCItemVQT* e)
 	{
 		InitOPCItemVQT((tagOPCITEMVQT*)e);
 		return e;
 	}
 
-	internal static unsafe void jek(COPCItemVQT* e)
+	internal static unsafe void ReleaseItemVqt(COPCItemVQT* e)
 	{
 		DoneOPCItemVQT((tagOPCITEMVQT*)e);
 	}
 
-	internal static unsafe void jep(CVTQ* e, CVTQ* rhs)
+	internal static unsafe void AssignVtqChecked(CVTQ* e, CVTQ* rhs)
 	{
 		if (e == null)
 		{
@@ -634,7 +634,7 @@ internal partial class Module1
 		CleanUpOPCValue(e->m_Quality, (tagVARIANT*)&e->m_Value);
 	}
 
-	internal static unsafe void jfc(ATL.CComObjectRootBase* e)
+	internal static unsafe void ClearComObjectRoot(ATL.CComObjectRootBase* e)
 	{
 	}
 
@@ -699,7 +699,7 @@ internal partial class Module1
 		{
 			AfxThrowInvalidArgException();
 		}
-		jep(&e->VTQ, VTQ);
+		AssignVtqChecked(&e->VTQ, VTQ);
 	}
 
 	internal static unsafe void jgf(jx* e)
@@ -717,11 +717,11 @@ internal partial class Module1
 		jno((jd*)((byte*)e + 128));
 	}
 
-	internal static unsafe void jgr(COCKClientBrowseNodesEnum* e)
+	internal static unsafe void ReleaseBrowseNodesEnum(COCKClientBrowseNodesEnum* e)
 	{
 	}
 
-	internal static unsafe void jgs(COCKClientGetItemID30Enum* e)
+	internal static unsafe void ReleaseGetItemIdEnum(COCKClientGetItemID30Enum* e)
 	{
 	}
 
@@ -735,7 +735,7 @@ internal partial class Module1
 		jls((ix*)((byte*)e + 420), 14321u, 1);
 	}
 
-	internal static unsafe void jha(COCKClient* e)
+	internal static unsafe void DisposeClient(COCKClient* e)
 	{
 		if (e == null)
 		{
@@ -755,7 +755,7 @@ internal partial class Module1
 		jif(e, e->ImplState);
 	}
 
-	internal static unsafe void jhd(COCKClient* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
+	internal static unsafe void OnClientFlagChanged(COCKClient* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
 	{
 		if (e == null)
 		{
@@ -769,7 +769,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void jhh(COCKClient* e, uint OldValue)
+	internal static unsafe void OnClientTimeoutChanged(COCKClient* e, uint OldValue)
 	{
 		if (e == null)
 		{
@@ -777,7 +777,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void jhi(COCKClient* e, uint OldValue)
+	internal static unsafe void OnClientRevisionChanged(COCKClient* e, uint OldValue)
 	{
 		if (e == null)
 		{
@@ -785,7 +785,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void jhj(COCKClient* e, _FILETIME OldValue)
+	internal static unsafe void OnClientTimestampChanged(COCKClient* e, _FILETIME OldValue)
 	{
 		if (e == null)
 		{
@@ -1004,7 +1004,7 @@ internal partial class Module1
 		return -1073442798;
 	}
 
-	internal static unsafe COCKConsumer* jkm(COCKClient* e)
+	internal static unsafe COCKConsumer* GetClientConsumer(COCKClient* e)
 	{
 		if (e == null)
 		{
@@ -1106,7 +1106,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe int jkx(COCKClient* e, char* ItemIDIn, CStringListPlus* pBrowsePath, ATL.an* ResolvedItemID)
+	internal static unsafe int ResolveItemId(COCKClient* e, char* ItemIDIn, CStringListPlus* pBrowsePath, ATL.an* ResolvedItemID)
 	{
 		if (e == null)
 		{
