@@ -55,7 +55,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// Releases the held data pointer (if any) and then zeroes it, so a second call does nothing.
     /// </summary>
-    internal static void jna(ATL.ql* e)
+    internal static void ReleaseNativeHandle(ATL.ql* e)
     {
         ATL.an* data = *(ATL.an**)e;
         if (data != null)
@@ -69,7 +69,7 @@ internal unsafe partial class Module1
     /// The interface pointer is released before the field is cleared, so the call must not be
     /// repeated after clearing.
     /// </summary>
-    internal static void jnc(ATL.qm* e)
+    internal static void ReleaseNativeBuffer(ATL.qm* e)
     {
         lbj(*(IUnknown**)e);
         *(int*)e = 0;
@@ -92,11 +92,11 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void jnj(jd* e, je* Element)
+    internal static void OnElementAdded(jd* e, je* Element)
     {
     }
 
-    internal static void jnk(jd* e, je* Element)
+    internal static void OnElementRemoved(jd* e, je* Element)
     {
     }
 
@@ -117,11 +117,11 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void jnn(jd* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
+    internal static void OnElementFlagChanged(jd* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
     {
     }
 
-    internal static void jnp(jz* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
+    internal static void OnGroupFlagChanged(jz* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
     {
     }
 
@@ -178,11 +178,11 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void jnu(jf* e, jg* Element)
+    internal static void OnNodeAdded(jf* e, jg* Element)
     {
     }
 
-    internal static void jnv(jf* e, jg* Element)
+    internal static void OnNodeRemoved(jf* e, jg* Element)
     {
     }
 
@@ -199,11 +199,11 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void jny(jf* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
+    internal static void OnNodeFlagChanged(jf* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
     {
     }
 
-    internal static void joa(jy* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
+    internal static void OnLinkFlagChanged(jy* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
     {
     }
 
@@ -253,11 +253,11 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void joi(jh* e, ji* Element)
+    internal static void OnSubscriptionAdded(jh* e, ji* Element)
     {
     }
 
-    internal static void joj(jh* e, ji* Element)
+    internal static void OnSubscriptionRemoved(jh* e, ji* Element)
     {
     }
 
@@ -274,11 +274,11 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void jon(jh* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
+    internal static void OnSubscriptionFlagChanged(jh* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
     {
     }
 
-    internal static void jop(jx* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
+    internal static void OnSessionFlagChanged(jx* e, [MarshalAs(UnmanagedType.U1)] bool OldValue)
     {
     }
 
@@ -315,23 +315,23 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void jpb(ATL.qv* e)
+    internal static void ReleaseNativeSlot(ATL.qv* e)
     {
         lbj(*(IUnknown**)e);
         *(int*)e = 0;
     }
 
-    internal static void jpj(ji* e)
+    internal static void ClearSubscriptionHandle(ji* e)
     {
         *(int*)e = 0;
     }
 
-    internal static void jpq(jg* e)
+    internal static void ClearNodeHandle(jg* e)
     {
         *(int*)e = 0;
     }
 
-    internal static void jps(je* e)
+    internal static void ClearElementHandle(je* e)
     {
         *(int*)e = 0;
     }
@@ -728,7 +728,7 @@ internal unsafe partial class Module1
     /// Waits up to Timeout. A state of 0 means nothing arrived and returns 0; a state of 1 delivers
     /// the element and returns 1; any other state raises an exception.
     /// </summary>
-    internal static int jsh(jf* e, uint Timeout, jg* Element)
+    internal static int WaitForNode(jf* e, uint Timeout, jg* Element)
     {
         if (e == null)
         {
@@ -1011,7 +1011,7 @@ internal unsafe partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool jvx(COCKClientBase* e)
+    internal static bool IsClientConnected(COCKClientBase* e)
     {
         if (e == null)
         {
@@ -1020,7 +1020,7 @@ internal unsafe partial class Module1
         return gqo((CClient*)e);
     }
 
-    internal static void jvy(COCKClientBase* e)
+    internal static void DisconnectClient(COCKClientBase* e)
     {
         if (e == null)
         {
@@ -1077,7 +1077,7 @@ internal unsafe partial class Module1
         gqy((CClient*)((byte*)e - 152));
     }
 
-    internal static void jww(COCKClientBaseParameters* e)
+    internal static void ReleaseClientBaseParameters(COCKClientBaseParameters* e)
     {
     }
 
@@ -1102,7 +1102,7 @@ internal unsafe partial class Module1
         return e;
     }
 
-    internal static void jxc(COCKClientParameters* e)
+    internal static void ReleaseClientParameters(COCKClientParameters* e)
     {
     }
 
